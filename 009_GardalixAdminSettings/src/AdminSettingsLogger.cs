@@ -1,0 +1,14 @@
+namespace Gardalix.AdminSettings
+{
+	public static class AdminSettingsLogger
+	{
+		/// <summary>
+		/// One shared log4net logger named after this class, used by the whole tool.
+		/// </summary>
+		static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+		public static log4net.ILog Log
+		{
+			get { return log; }
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using Livet;
+
+namespace Gardalix.AdminSettings.Models
+{
+    public class Model : NotificationObject
+    {
+        public Model()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AutoDailyDevKit
+{
+    public class GmailOAuthInfo
+    {
+        public GmailOAuthChild installed { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace AutoDailyDevKit
+{
+    public enum UsbMode
+    {
+        Accessable,
+        Disable,
+        ReadOnly,
+    }
+
+}

@@ -1,0 +1,8 @@
+using Livet;
+
+namespace LicenseInput.Models
+{
+    public class Model : NotificationObject
+    {
+    }
+}

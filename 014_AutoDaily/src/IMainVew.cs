@@ -1,0 +1,10 @@
+namespace AutoDaily
+{
+    public interface IMainVew
+    {
+        void ShowBalloonTip();
+        void ShowCustomBalloonTip(string message);
+        void ShowApp();
+        void ExitApp();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace AutoDaily.Views
+{
+    public interface IView
+    {
+        void CloseWindow();
+    }
+}
