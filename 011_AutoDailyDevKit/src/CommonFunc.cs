@@ -1273,11 +1273,11 @@ namespace AutoDailyDevKit
             switch (func)
             {
                 case 0:
-                    ForbitWpdDevice(false, gpo.GetRootRegistryKey(GroupPolicySection.Computer));
+                    ForbitWpdDevice(false, gpo.GetRootRegistryKey(GroupPolicySection.Machine));
                     ForbitWpdDevice(false, Registry.LocalMachine);
                     break;
                 case 1:
-                    ForbitWpdDevice(true, gpo.GetRootRegistryKey(GroupPolicySection.Computer));
+                    ForbitWpdDevice(true, gpo.GetRootRegistryKey(GroupPolicySection.Machine));
                     ForbitWpdDevice(true, Registry.LocalMachine);
                     break;
                 // Read-only mode removes Deny_Read and sets Deny_Write, under both paths and in
@@ -1285,7 +1285,7 @@ namespace AutoDailyDevKit
                 case 2:
                     try
                     {
-                        using (RegistryKey rootReg = gpo.GetRootRegistryKey(GroupPolicySection.Computer))
+                        using (RegistryKey rootReg = gpo.GetRootRegistryKey(GroupPolicySection.Machine))
                         {
                             foreach (var s in new[] { GlobalParams.WPD_SETTINGS_PATH_1, GlobalParams.WPD_SETTINGS_PATH_2 })
                             {
@@ -1718,21 +1718,25 @@ namespace AutoDailyDevKit
         }
 
         /// <summary>
-        /// func 0 allows USB storage, 1 forbids it, and 2 makes it read-only. Other values do
-        /// nothing.
+        /// func 0 allows USB storage, 1 forbids every device but the hardwareIds whitelist, and 2
+        /// makes it read-only. Other values do nothing. Each mode writes the values that
+        /// CheckIfUsbSettingIsDifferent expects for it.
         /// </summary>
-        public static void SetUsbFunc(int func, RegistryKey rootReg)
+        public static void SetUsbFunc(int func, RegistryKey rootReg, string[] hardwareIds = null)
         {
             switch (func)
             {
                 case 0:
                     ForbitUsbDevice(false, rootReg);
+                    UsbUtility.DisableWhitelistUsbDevice(rootReg);
                     break;
                 case 1:
-                    ForbitUsbDevice(true, rootReg);                 //　USBストレージ禁止
+                    ForbitUsbDevice(false, rootReg);                //　USBストレージ禁止 (ホワイトリスト以外)
+                    UsbUtility.EnableWhitelistUsbDevice(hardwareIds ?? new string[] { }, rootReg);
                     break;
                 case 2:
                     ReadOnlyUsbDevice(rootReg);                     // 書込み禁止
+                    UsbUtility.DisableWhitelistUsbDevice(rootReg);
                     break;
             }
         }

@@ -94,5 +94,12 @@ namespace AutoDailyDevKit
         ELDETIA,
         POLICE,
         RISKMONITOR,
+        MELSANEX,
+        THxGIGA,
+        AHKUNHR,
+        SysaVel,
+        GALVOZA,
+        ZALMETO2,
+        Type1,
     }
 }

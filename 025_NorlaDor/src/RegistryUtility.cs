@@ -93,7 +93,7 @@ namespace NorlaDor
                     {
                         return false;
                     }
-                    value = (T)Convert.ChangeType(obj, typeof(T));
+                    value = typeof(T).IsEnum ? (T)Enum.ToObject(typeof(T), obj) : (T)Convert.ChangeType(obj, typeof(T));
                     return true;
                 }
             }
