@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using SharedDataUsbOperation;
 using AutoDailyDevKit;
 using NorlaDor;
-using TalviRia.JsonIO;
-using static AutoDailyLogReaderWriterIF.CommonFunc;
+using static TalviRia.CommonFunc;
 using System.Globalization;
 
 namespace TalviRia
@@ -177,7 +175,8 @@ namespace TalviRia
 							RemoveQuery,
 							TableName,
 							@"dataTimeFetched",
-							dt.ToString(GlobalParams.YEAR_MONTH_DAY_SQLITE_FORMAT, new CultureInfo("en-US"))
+							dt.ToString(GlobalParams.YEAR_MONTH_DAY_SQLITE_FORMAT, new CultureInfo("en-US")),
+							0	// no older days are kept past the cutoff
 						);
 
 					//DB削除
@@ -277,18 +276,19 @@ namespace TalviRia
 								if (0 < maxItemNum && cntMax >= maxItemNum) break;
 
 								var values = info_line.Split(',');
-								// Short lines are padded with empty fields up to 9, so that lines
-								// missing trailing values still convert.
-								while (values.Length < 9) {
+								// Short lines are padded with empty fields up to the 10 properties,
+								// the last (managerSent) with 0, so that lines missing trailing
+								// values still convert.
+								while (values.Length < 10) {
 									Array.Resize(ref values, values.Length + 1);
-									values[values.Length - 1] = "";
+									values[values.Length - 1] = values.Length == 10 ? "0" : "";
 								}
 								var info = ToObject<UsbOperationInfo>(String.Join(",", values));
 								DateTime tmpDt = new DateTime();
 								// Lines that fail to convert, have no usable time, or fall outside
 								// the range are skipped and do not count toward the limit.
 								if (info == null ||
-									GetDateTimeRegistered(info, ref tmpDt) == false ||
+									GetDateTimeRegistered(info, out tmpDt) == false ||
 									IsTarget(startDateTime, endDateTime, tmpDt) == false) continue;
 
 								infos.Add(info);

@@ -1,9 +1,9 @@
 using AutoDaily;
 using AutoDaily.StorageManager;
-using AutoDaily.LogReaderWriter;
-using AutoDaily.Monitor.FileOperationManager;
+using TalviRia.LogReaderWriter;
 using adjson;
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Threading;
@@ -137,6 +137,14 @@ namespace TalviRia.StorageManager
                 {
                     throw new Exception("ログ情報追加エラー");
                 }
+            }
+        }
+
+        public override void AddAll(IEnumerable<FileOperationInfoEx> infos)
+        {
+            foreach (var info in infos)
+            {
+                this.Add(info);
             }
         }
 

@@ -1,4 +1,3 @@
-using CALVETO.Sqlite;
 using AutoDaily.StorageManager;
 using AutoDailyDevKit;
 

@@ -1,4 +1,3 @@
-using CALVETO.Utils;
 using AutoDaily.StorageManager;
 using AutoDailyDevKit;
 using System;

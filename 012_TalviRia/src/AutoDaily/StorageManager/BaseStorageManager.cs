@@ -1,5 +1,6 @@
 using AutoDailyDevKit;
 using TalviRia;
+using GlobalParams = AutoDailyDevKit.GlobalParams;
 using Ionic.Zip;
 using System;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ using System.Globalization;
 using NorlaDor;
 using TalviRia;
 using Newtonsoft.Json;
+using GlobalParams = AutoDailyDevKit.GlobalParams;
 
 namespace AutoDaily.StorageManager
 {
@@ -51,6 +52,14 @@ namespace AutoDaily.StorageManager
         public string UserStoragePath
         {
             get { return this.userStoragePath; }
+        }
+
+        /// <summary>
+        /// Singleton&lt;UserStorageManager&gt; と同じインスタンス
+        /// </summary>
+        public static UserStorageManager Instance
+        {
+            get { return Singleton<UserStorageManager>.Instance; }
         }
 
         /// <summary>
