@@ -97,8 +97,15 @@ namespace CALVETO.Service.Monitor
             var status = new ServiceStatus();
             status.dwCurrentState = ServiceState.SERVICE_RUNNING;
             // The status struct is otherwise zeroed, so service type, accepted controls and exit
-            // codes are all reported as 0.
-            SetServiceStatus(this.ServiceHandle, ref status);
+            // codes are all reported as 0. Without advapi32 (outside Windows) the call fails and is logged.
+            try
+            {
+                SetServiceStatus(this.ServiceHandle, ref status);
+            }
+            catch (Exception ex)
+            {
+                EventLog.WriteEntry($"Exception {ex.Message}");
+            }
 
             if (CommonFunc.IsCloud)
             {
@@ -430,7 +437,14 @@ namespace CALVETO.Service.Monitor
             var status = new ServiceStatus();
             // A timeout or wait failure reports STOP_PENDING instead of STOPPED.
             status.dwCurrentState = (timeout || exception) ? ServiceState.SERVICE_STOP_PENDING : ServiceState.SERVICE_STOPPED;
-            SetServiceStatus(this.ServiceHandle, ref status);
+            try
+            {
+                SetServiceStatus(this.ServiceHandle, ref status);
+            }
+            catch (Exception ex)
+            {
+                EventLog.WriteEntry($"Exception {ex.Message}");
+            }
 
             WriteEntry("OnStop() End");
         }

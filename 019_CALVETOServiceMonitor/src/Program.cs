@@ -26,25 +26,25 @@ namespace CALVETO.Service.Monitor
                 return;
             }
 
-            var eventLog = new EventLog(myService.ServiceName);
+            var eventLog = new EventLog("Application", ".", myService.ServiceName);
             // The switch is matched case-insensitively. Any other argument does nothing.
             switch (args[0].ToLower())
             {
                 case "/i":
                     {
-                        // The name comparison here is case-sensitive, so an existing service whose
-                        // name differs only in case is not detected.
-                        if (ServiceController.GetServices().Any(s => string.Compare(s.ServiceName, myService.ServiceName, false) == 0))
-                        {
-                            eventLog.WriteEntry($"Main {"既にインストールされています。"}");
-                            break;
-                        }
-
-                        // The installer registers this executable by its own path, so the file
-                        // must stay where it was installed.
-                        ManagedInstallerClass.InstallHelper(new string[] { Assembly.GetExecutingAssembly().Location });
                         try
                         {
+                            // The name comparison here is case-sensitive, so an existing service whose
+                            // name differs only in case is not detected.
+                            if (ServiceController.GetServices().Any(s => string.Compare(s.ServiceName, myService.ServiceName, false) == 0))
+                            {
+                                eventLog.WriteEntry($"Main {"既にインストールされています。"}");
+                                break;
+                            }
+
+                            // The installer registers this executable by its own path, so the file
+                            // must stay where it was installed.
+                            ManagedInstallerClass.InstallHelper(new string[] { Assembly.GetExecutingAssembly().Location });
                             using (var sc = new ServiceController(myService.ServiceName))
                             {
                                 if (sc.Status == ServiceControllerStatus.Stopped)
@@ -68,13 +68,20 @@ namespace CALVETO.Service.Monitor
 
                 case "/u":
                     {
-                        if (ServiceController.GetServices().Any(s => string.Compare(s.ServiceName, myService.ServiceName, false) == 0))
+                        try
                         {
-                            ManagedInstallerClass.InstallHelper(new string[] { @"/u", Assembly.GetExecutingAssembly().Location });
+                            if (ServiceController.GetServices().Any(s => string.Compare(s.ServiceName, myService.ServiceName, false) == 0))
+                            {
+                                ManagedInstallerClass.InstallHelper(new string[] { @"/u", Assembly.GetExecutingAssembly().Location });
+                            }
+                            else
+                            {
+                                eventLog.WriteEntry($"Main {"インストールされていません。"}");
+                            }
                         }
-                        else
+                        catch (Exception ex)
                         {
-                            eventLog.WriteEntry($"Main {"インストールされていません。"}");
+                            eventLog.WriteEntry($"Main {ex.Message}");
                         }
                         break;
                     }

@@ -40,6 +40,7 @@ namespace RecoveryTool
         [STAThread]
         public static void Main(string[] args)
         {
+            log4net.Config.XmlConfigurator.Configure();
             var logger = LogManager.GetLogger(Constants.Log.recoveryLogger);
 
             Environment.ExitCode = 0;

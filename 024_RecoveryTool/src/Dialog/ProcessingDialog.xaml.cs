@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using RecoveryTool.Utilities;
-using RecoveryTool.Data;
 
 namespace RecoveryTool.Dialog
 {

@@ -14,6 +14,7 @@ using log4net;
 using Ionic.Zip;
 
 using RecoveryTool.Utilities;
+using Path = System.IO.Path;
 
 #pragma warning disable CS1591
 
@@ -78,7 +79,7 @@ namespace RecoveryTool.UpdateCheck
                         string unzipFolder;
                         if (Unzip(downloadFile, basePath, out unzipFolder, Constants.File.unzipPassword) == 0)
                         {
-                            string downloadFilePath = Path.Combine(basePath, unzipFolder, downloadInfo[(int)Constants.File.DownloadListInfo.File].Substring(0, downloadInfo[(int)Constants.File.DownloadListInfo.File].Length - Constants.File.extensionZip.Length));
+                            string downloadFilePath = Path.Combine(basePath, unzipFolder, downloadInfo[(int)Constants.File.DownloadListInfo.FileName].Substring(0, downloadInfo[(int)Constants.File.DownloadListInfo.FileName].Length - Constants.File.extensionZip.Length));
                             if (!File.Exists(downloadFilePath))
                             {
                                 logger.Error(string.Format(" Update file does not exist. path [{0}]", Path.Combine(basePath, unzipFolder)));
@@ -298,7 +299,7 @@ namespace RecoveryTool.UpdateCheck
                 }
                 logger.Info(" DownloadList download complete");
 
-                string listedFileName = downloadList[(int)Constants.File.DownloadListInfo.File];
+                string listedFileName = downloadList[(int)Constants.File.DownloadListInfo.FileName];
                 if (string.IsNullOrEmpty(listedFileName) ||
                     listedFileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 ||
                     listedFileName != Path.GetFileName(listedFileName) ||
@@ -312,7 +313,7 @@ namespace RecoveryTool.UpdateCheck
                 downloadFile = Path.Combine(Constants.Registry.InstallPath(), Constants.Application.recoveryFolder, listedFileName);
 
                 logger.Info(" File download start");
-                requestDownloadListUrl.Path = Constants.Application.recoveryDownloadUrlBasePath + downloadList[(int)Constants.File.DownloadListInfo.File];
+                requestDownloadListUrl.Path = Constants.Application.recoveryDownloadUrlBasePath + downloadList[(int)Constants.File.DownloadListInfo.FileName];
                 using (HttpResponseMessage response = Http.Client.GetAsync(requestDownloadListUrl.Uri.ToString()).Result)
                 {
                     if (response.StatusCode == HttpStatusCode.OK)
