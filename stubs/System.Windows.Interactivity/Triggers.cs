@@ -1,0 +1,161 @@
+// Stand-in for Blend interactivity (System.Windows.Interactivity): TriggerBase, EventTrigger, TriggerAction and Behavior.
+using System.Reflection;
+using System.Windows.Markup;
+
+namespace System.Windows.Interactivity
+{
+    [ContentProperty("Actions")]
+    public abstract class TriggerBase : Freezable, IAttachable
+    {
+        // A dependency property, so the actions get the trigger as inheritance context and their bindings see the DataContext.
+        private static readonly DependencyPropertyKey ActionsPropertyKey =
+            DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata(null));
+
+        protected TriggerBase()
+        {
+            SetValue(ActionsPropertyKey, new TriggerActionCollection());
+        }
+
+        public TriggerActionCollection Actions
+        {
+            get { return (TriggerActionCollection)GetValue(ActionsPropertyKey.DependencyProperty); }
+        }
+
+        protected DependencyObject AssociatedObject { get; private set; }
+
+        protected virtual void OnAttached()
+        {
+        }
+
+        protected virtual void OnDetaching()
+        {
+        }
+
+        protected void InvokeActions(object parameter)
+        {
+            foreach (TriggerAction action in Actions)
+            {
+                action.CallInvoke(parameter);
+            }
+        }
+
+        void IAttachable.Attach(DependencyObject obj)
+        {
+            AssociatedObject = obj;
+            ((IAttachable)Actions).Attach(obj);
+            OnAttached();
+        }
+
+        void IAttachable.Detach()
+        {
+            OnDetaching();
+            ((IAttachable)Actions).Detach();
+            AssociatedObject = null;
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return (Freezable)Activator.CreateInstance(GetType());
+        }
+    }
+
+    /// <summary>Invokes its actions, with the event's arguments, when the element raises the event named EventName.</summary>
+    public class EventTrigger : TriggerBase
+    {
+        private EventInfo _event;
+        private Delegate _handler;
+
+        public string EventName { get; set; }
+
+        protected override void OnAttached()
+        {
+            _event = AssociatedObject.GetType().GetEvent(EventName);
+            _handler = Delegate.CreateDelegate(_event.EventHandlerType, this,
+                typeof(EventTrigger).GetMethod("OnEvent", BindingFlags.Instance | BindingFlags.NonPublic));
+            _event.AddEventHandler(AssociatedObject, _handler);
+        }
+
+        protected override void OnDetaching()
+        {
+            _event.RemoveEventHandler(AssociatedObject, _handler);
+        }
+
+        private void OnEvent(object sender, EventArgs e)
+        {
+            InvokeActions(e);
+        }
+    }
+
+    public abstract class TriggerAction : Freezable, IAttachable
+    {
+        protected DependencyObject AssociatedObject { get; private set; }
+
+        protected abstract void Invoke(object parameter);
+
+        internal void CallInvoke(object parameter)
+        {
+            Invoke(parameter);
+        }
+
+        void IAttachable.Attach(DependencyObject obj)
+        {
+            AssociatedObject = obj;
+        }
+
+        void IAttachable.Detach()
+        {
+            AssociatedObject = null;
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return (Freezable)Activator.CreateInstance(GetType());
+        }
+    }
+
+    public abstract class TriggerAction<T> : TriggerAction where T : DependencyObject
+    {
+        protected new T AssociatedObject
+        {
+            get { return (T)base.AssociatedObject; }
+        }
+    }
+
+    public abstract class Behavior : Freezable, IAttachable
+    {
+        protected DependencyObject AssociatedObject { get; private set; }
+
+        protected virtual void OnAttached()
+        {
+        }
+
+        protected virtual void OnDetaching()
+        {
+        }
+
+        void IAttachable.Attach(DependencyObject obj)
+        {
+            AssociatedObject = obj;
+            OnAttached();
+        }
+
+        void IAttachable.Detach()
+        {
+            OnDetaching();
+            AssociatedObject = null;
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return (Freezable)Activator.CreateInstance(GetType());
+        }
+    }
+
+    public abstract class Behavior<T> : Behavior where T : DependencyObject
+    {
+        protected new T AssociatedObject
+        {
+            get { return (T)base.AssociatedObject; }
+        }
+    }
+}
