@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace UninstallChecker
@@ -12,6 +13,29 @@ namespace UninstallChecker
             // Keeps the app alive when the dialog closes, so Shutdown below alone sets the exit
             // code.
             this.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+
+            // Closing the dialog without OK gives null, so no key is compared.
+            Shutdown(UninstallDecision.Decide(() =>
+            {
+                MainWindow window = new MainWindow();
+                return window.ShowDialog() == true ? window.LicenseKey : null;
+            }));
+        }
+
+        private bool CheckLicense(string licenseCode)
+        {
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// The decision of Application_Startup, apart from App so that it runs without WPF.
+    /// askKey shows the key window and returns the key entered, or null.
+    /// </summary>
+    public static class UninstallDecision
+    {
+        public static int Decide(Func<string> askKey)
+        {
             int exitCode = 0;
 
             adjson.PolicyInfo policy;
@@ -28,11 +52,10 @@ namespace UninstallChecker
 
             if (isCheckOn == true)
             {
-                MainWindow window = new MainWindow();
+                string key = askKey();
 
-                // Closing the dialog without OK gives null, so exit code stays 0; the key match
-                // ignores case.
-                if (window.ShowDialog() == true && string.Compare(window.LicenseKey, licenseCode, true) == 0)
+                // The key match ignores case.
+                if (key != null && string.Compare(key, licenseCode, true) == 0)
                 {
                     exitCode = 1;
                 }
@@ -42,12 +65,7 @@ namespace UninstallChecker
                 exitCode = 1;
             }
 
-            Shutdown(exitCode);
-        }
-
-        private bool CheckLicense(string licenseCode)
-        {
-            return true;
+            return exitCode;
         }
     }
 }
