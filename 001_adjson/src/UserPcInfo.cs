@@ -5,7 +5,7 @@ using System.Management;
 
 namespace adjson
 {
-	class UserPcInfo
+	public class UserPcInfo
 	{
 		public static string getHostname(){
 			return Environment.MachineName;

@@ -14,17 +14,17 @@ using Ionic.Zip;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Win32;
-using ADA;
 
 
-namespace CommandsToAutoDailyServer
+namespace TalviRia
 {
     /// <summary>
     /// Static helpers that build inventory records from WMI queries, file version data, the
     /// registry and OVAL definitions fetched from the JVN API. Most collectors catch their own
     /// exceptions, report them through Message and return whatever was gathered up to the failure.
+    /// It lives in namespace TalviRia, where its callers (005, 014, 023) name it.
     /// </summary>
-    class GetInfoApi
+    public class GetInfoApi
     {
         #region DLL IMPORT
 
@@ -47,6 +47,95 @@ namespace CommandsToAutoDailyServer
         public static string GetGPS()
         {
             throw new Exception();
+        }
+
+        /// <summary>
+        /// デバッグモード判定 (HKLM の Debug 値が 1、014 と同じ判定)
+        /// </summary>
+        public static bool CheckDebugMode()
+        {
+            return AutoDailyDevKit.CommonFunc.ReadFromReg<int>("Debug") == 1;
+        }
+
+        /// <summary>
+        /// 最初の IPv4 アドレス (adjson.UserPcInfo)。取得できなければ空文字
+        /// </summary>
+        public static string GetFirstIPAddress()
+        {
+            try
+            {
+                return adjson.UserPcInfo.getIpaddress();
+            }
+            catch (Exception ex)
+            {
+                Message?.Invoke("GetFirstIPAddress error: " + ex.ToString());
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// OS 名 (adjson.UserPcInfo、Environment.OSVersion)
+        /// </summary>
+        public static string GetOSCaption()
+        {
+            return adjson.UserPcInfo.getOsVersion();
+        }
+
+        /// <summary>
+        /// 物理メモリ (バイト数、WMI Win32_ComputerSystem)。取得できなければ空文字
+        /// </summary>
+        public static string GetPhysicalMemory()
+        {
+            try
+            {
+                return adjson.UserPcInfo.getMemsize();
+            }
+            catch (Exception ex)
+            {
+                Message?.Invoke("GetPhysicalMemory error: " + ex.ToString());
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// 機微情報スキャン設定 (005 PrivateInfoSettingsMaker / PrivateInfoManager)
+        /// </summary>
+        public class ScanSetting
+        {
+            public bool DoThresholdScan { get; set; }
+            public int ThresholdNum { get; set; }
+            public bool DoFileNameScan { get; set; }
+            public string[] FileNames { get; set; } = new string[] { };
+            public bool DoQuickScan { get; set; }
+            public bool DoFullScan { get; set; }
+            public List<string> ScanExtensions { get; set; } = new List<string>();
+            public long MaxFileSize { get; set; } = 10 * 1024 * 1024;
+            public IEnumerable<string> DoNotScanDirectories { get; set; } = new string[] { };
+            public bool UseCache { get; set; }
+            public string CacheDirectory { get; set; } = AutoDailyDevKit.GlobalParams.SettingFolderPath + @"PrivateInfoCache\";
+            public long PdfScanPageNum { get; set; } = 50;
+            public long MaxFileSizeForHash { get; set; } = 10 * 1024 * 1024;
+
+            private IEnumerable<string> scanDirectories;
+
+            /// <summary>
+            /// Unless set, a full scan covers every fixed drive and a quick scan the user's
+            /// profile folder; with neither flag nothing is scanned.
+            /// </summary>
+            public IEnumerable<string> ScanDirectories
+            {
+                get
+                {
+                    if (scanDirectories != null)
+                        return scanDirectories;
+                    if (DoFullScan)
+                        return DriveInfo.GetDrives().Where(i => i.DriveType == DriveType.Fixed).Select(i => i.RootDirectory.FullName).ToArray();
+                    if (DoQuickScan)
+                        return new[] { Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) };
+                    return new string[] { };
+                }
+                set { scanDirectories = value; }
+            }
         }
 
         /// <summary>
@@ -644,7 +733,7 @@ namespace CommandsToAutoDailyServer
         {
             var info = new List<TalviRia.JvnSoftwareInfo>();
             HttpUtility.ProxySettings proxySettings = new HttpUtility.ProxySettings(false, "", 80, false, "", "");
-            proxySettings = CommonFunc.ProxyCheck();
+            proxySettings = AutoDailyDevKit.CommonFunc.ProxyCheck();
 
             // The response is overwritten before it is used. This call's only effect is the
             // request itself.
