@@ -10,7 +10,7 @@ namespace AutoDailyStorage
         /// <summary>
         /// Entries added here are the ones that the removal and list methods below work on.
         /// </summary>
-        void AddSoftOperationInfo(SoftOperation info);
+        void AddSoftOperationInfo(TalviRia.SoftOperationInfo info);
 
         /// <summary>
         /// 現在保持している最終兼旧から指定した日付(daysBefore)以上のエントリを削除する。
@@ -20,7 +20,7 @@ namespace AutoDailyStorage
         /// <summary>
         /// 最終 maxItemNum ぶんを新しい順に返す
         /// </summary>
-        IEnumerable<SoftOperation> GetSoftOperationInfoList(int maxItemNum);
+        IEnumerable<TalviRia.SoftOperationInfo> GetSoftOperationInfoList(int maxItemNum);
 
         /// <summary>
         /// 印刷ログ読み込み

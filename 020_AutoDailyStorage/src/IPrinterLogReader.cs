@@ -12,6 +12,6 @@ namespace AutoDailyStorage
         /// Results are appended to the list the caller passes in, for the span from startDateTime
         /// to endDateTime.
         /// </summary>
-        void Read(DateTime startDateTime, DateTime endDateTime, List<PrinterLogInfo.PrinterLog> printerLogList);
+        void Read(DateTime startDateTime, DateTime endDateTime, List<TalviRia.PrintOperationInfoEx> printerLogList);
     }
 }
