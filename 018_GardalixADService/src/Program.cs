@@ -16,6 +16,14 @@ namespace Gardalix.ADService
 {
     class Program
     {
+        // UseLog4Net reads the log folder from the LogFolder environment variable, so the
+        // settings folder (LocalSystem's LocalAppData\Gardalix\PasoLog\) is set before Main.
+        static Program()
+        {
+            GlobalParams.LocalAppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Gardalix\PasoLog\";
+            Environment.SetEnvironmentVariable("LogFolder", GlobalParams.LogFolderPath);
+        }
+
         static void Main(string[] args)
         {
             // The assembly title becomes the service name, display name and description, so
