@@ -338,7 +338,7 @@ namespace MailSend
 
                     // The order is the SMTP protocol order: greeting and EHLO, AUTH, MAIL FROM,
                     // RCPT TO, DATA, QUIT. Any step that throws skips the rest and reports
-                    // SMTP_ERR, even if the step set a more specific code first.
+                    // SMTP_ERR, unless the step set a more specific code first (AUTH_ERR).
                     if (status == PASS)
                     {
                         try
@@ -355,7 +355,10 @@ namespace MailSend
                         }
                         catch (Exception ex)
                         {
-                            status = SMTP_ERR;
+                            if (status == PASS)
+                            {
+                                status = SMTP_ERR;
+                            }
                             logging(ex.Message);
                         }
                     }
@@ -1482,15 +1485,15 @@ namespace MailSend
             {
                 foreach (string a in to)
                 {
-                    mimeMessage.To.Add(new MailboxAddress(a));
+                    mimeMessage.To.Add(new MailboxAddress("", a));
                 }
                 foreach (string a in cc)
                 {
-                    mimeMessage.Cc.Add(new MailboxAddress(a));
+                    mimeMessage.Cc.Add(new MailboxAddress("", a));
                 }
                 foreach (string a in bcc)
                 {
-                    mimeMessage.Bcc.Add(new MailboxAddress(a));
+                    mimeMessage.Bcc.Add(new MailboxAddress("", a));
                 }
             }
             else
@@ -1514,7 +1517,7 @@ namespace MailSend
                     }
                 }
 
-                mimeMessage.To.Add(new MailboxAddress(googleOAuthSelfEmail));
+                mimeMessage.To.Add(new MailboxAddress("", googleOAuthSelfEmail));
             }
 
             mimeMessage.Headers.Replace(MimeKit.HeaderId.Subject, Encoding.UTF8, subject);
@@ -1568,11 +1571,11 @@ namespace MailSend
                     {
                         // The zip file stream is opened here and handed to MimeKit, and this code
                         // never disposes it.
-                        mimePart.ContentObject = new ContentObject(File.OpenRead(fileData), ContentEncoding.Default);
+                        mimePart.Content = new MimeContent(File.OpenRead(fileData), ContentEncoding.Default);
                     }
                     else
                     {
-                        mimePart.ContentObject = new ContentObject(new MemoryStream(Encoding.GetEncoding(932).GetBytes(fileData)), ContentEncoding.Default);
+                        mimePart.Content = new MimeContent(new MemoryStream(Encoding.GetEncoding(932).GetBytes(fileData)), ContentEncoding.Default);
                     }
                     mimePart.ContentDisposition = new ContentDisposition(ContentDisposition.Attachment);
                     mimePart.ContentTransferEncoding = ContentEncoding.Base64;
