@@ -2,7 +2,6 @@ using System.Threading;
 using System.Windows;
 using Gardalix.AdminSettings;
 using AutoDailyDevKit;
-using AutoDailyDevKit.TH;
 
 
 namespace Gardalix.AdminSettings

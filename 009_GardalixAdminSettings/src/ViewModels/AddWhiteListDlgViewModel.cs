@@ -96,19 +96,17 @@ namespace Gardalix.AdminSettings.ViewModels
             // SerialCode starts as an empty string, so Trim here is safe unless a binding sets it
             // to null.
             if (string.IsNullOrEmpty(SerialCode.Trim())) {
-                Util.Alert(Resources.UiMsgWriteSerialToAdd);
+                Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = Resources.UiMsgWriteSerialToAdd, Caption = Resources.UiTextAdminSettings, Image = ConfirmationImage.Warning });
                 return;
             }
             // Typing a value that differs from the picked drive entry needs explicit confirmation
             // before it is saved.
-            if (SerialCode != SelectedDeviceEntry && !Util.Confirm(Resources.UiMsgWhiteListProceed)) {
+            if (SerialCode != SelectedDeviceEntry && Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = Resources.UiMsgWhiteListProceed, Caption = Resources.UiTextAdminSettings, Button = ConfirmationButton.YesNo, Image = ConfirmationImage.Question }).Response != true) {
                 return;
             }
 
             // This list is never filled here, so the loop below adds no granted users.
             var alertMsgList = new List<CheckedListItem>();
-
-            var userName = Util.GetUserName();
 
             FltWhiteListInfo item = this.EditObject;
             if (this.EditObject == null) {

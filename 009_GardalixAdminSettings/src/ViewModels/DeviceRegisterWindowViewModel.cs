@@ -47,7 +47,7 @@ namespace Gardalix.AdminSettings.ViewModels {
             // least one character that is not '&', for example "USBSTOR\DiskVendor&Prod". Case is
             // ignored, and a null HardwareId makes Regex.IsMatch throw.
             if (!Regex.IsMatch(HardwareId, @"^USBSTOR\\(Disk|SFLOPPY)[^&]+", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
-                MessageBox.Show(Resources.UiMsgHardwareSetting, GlobalParams.ProductName);
+                MessageBox.Show(Resources.UiMsgHardwareSetting, AutoDailyDevKit.GlobalParams.ProductName);
                 return;
             }
 

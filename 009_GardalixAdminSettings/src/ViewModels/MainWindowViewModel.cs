@@ -40,7 +40,7 @@ namespace Gardalix.AdminSettings.ViewModels
             ForceWatermark    = userSettings.ForceWatermark;
             ForceWatermarkText = userSettings.ForceWatermarkText;
             HideTaskTrayIcon = userSettings.HideTaskTrayIcon;
-            UpdateType = (EnumUpdateType)((1 <= userSettings.UpdateType && userSettings.UpdateType <= 3) ? userSettings.UpdateType : (int)EnumUpdateType.MANUAL_UPDATE);
+            UpdateType = (EnumUpdateType)((1 <= userSettings.UpdateType && userSettings.UpdateType <= 3) ? userSettings.UpdateType : (int)EnumUpdateType.UPDATE_MANUALLY);
             HideSettingButton = userSettings.HideSettingButton;
             HideInitializeSettingButton = userSettings.HideInitializeSettingButton;
 
@@ -322,7 +322,7 @@ namespace Gardalix.AdminSettings.ViewModels
             {
                 if (string.Compare(this.AdminPasswordSettings.Password, vm.Password) != 0)
                 {
-                    MessageBox.Show(Resources.UiMsgPasswordIsWrong, AutoDailyDevKit.GlobalParams.ProductName);
+                    Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = Resources.UiMsgPasswordIsWrong, Caption = AutoDailyDevKit.GlobalParams.ProductName });
                     AdminSettingsLogger.Log.Info("パスワード入力エラー");
                     Messenger.Raise(new WindowActionMessage(WindowAction.Close, "Close"));
                 }
@@ -431,7 +431,7 @@ namespace Gardalix.AdminSettings.ViewModels
         {
             get
             {
-                return (DeviceControlAccessIsEnabled && (UsbMode == UsbMode.画像読み取り));
+                return (DeviceControlAccessIsEnabled && (UsbMode == UsbMode.Disable));
             }
         }
 
@@ -501,7 +501,7 @@ namespace Gardalix.AdminSettings.ViewModels
 
         public void OnRemove()
         {
-            if ((-1 != RegisteredDeviceListSelIndex) && Util.Confirm(Resources.UiMsgConfirmRemoveWhiteList))
+            if ((-1 != RegisteredDeviceListSelIndex) && Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = Resources.UiMsgConfirmRemoveWhiteList, Caption = Resources.UiTextAdminSettings, Button = ConfirmationButton.YesNo, Image = ConfirmationImage.Question }).Response == true)
             {
                 RegisteredDeviceList.RemoveAt(RegisteredDeviceListSelIndex);
                 return;
@@ -523,7 +523,7 @@ namespace Gardalix.AdminSettings.ViewModels
             if (userSettings == null)
             {
                 AdminSettingsLogger.Log.Info("userSettings is null");
-                MessageBox.Show(string.Format(Resources.UiMsgNotExistSettings, Environment.NewLine, AutoDailyDevKit.GlobalParams.ProductName) , AutoDailyDevKit.GlobalParams.ProductName);
+                Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = string.Format(Resources.UiMsgNotExistSettings, Environment.NewLine, AutoDailyDevKit.GlobalParams.ProductName), Caption = AutoDailyDevKit.GlobalParams.ProductName });
                 return;
             }
 

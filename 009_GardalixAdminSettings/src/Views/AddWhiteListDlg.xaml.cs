@@ -13,6 +13,8 @@ namespace Gardalix.AdminSettings.Views
 		public AddWhiteListDlg()
 		{
 			InitializeComponent();
+			// 呼び出し元 (MainWindowViewModel) はここで作ったビューモデルに InitData する
+			this.DataContext = new ViewModels.AddWhiteListDlgViewModel();
 		}
 
 		private void BtnCancel_Click(object sender, RoutedEventArgs e)
