@@ -1,4 +1,3 @@
-using AutoDaily;
 using AutoDaily.StorageManager;
 using AutoDailyDevKit;
 using CommandsToAutoDailyServer;
@@ -6,6 +5,7 @@ using Microsoft.Win32;
 using System.ServiceProcess;
 using NorlaDor;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,6 +19,24 @@ namespace PseudoInstaller
     /// App.xaml の相互作用ロジック
     /// </summary>
     public partial class App : Application
+    {
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            // ログ設定
+            Environment.SetEnvironmentVariable("LogFolder", GlobalParams.LogFolderPath);
+            log4net.Config.XmlConfigurator.Configure();
+
+            // 引数でコマンドを取得する
+            string[] args = Environment.GetCommandLineArgs();
+            Current.Shutdown(new Installer(log4net.LogManager.GetLogger("PseudoInstallerLogger")).Run(args));
+        }
+    }
+
+    /// <summary>
+    /// The work of Application_Startup, apart from App so that it runs without WPF. Run returns
+    /// the exit code.
+    /// </summary>
+    public class Installer
     {
         private readonly int NO_COMMAND = 0;
         private readonly int COMMAND_INSTALLING = 1;
@@ -51,27 +69,29 @@ namespace PseudoInstaller
         private log4net.ILog log;
 
         /// <summary>
+        /// The local accounts whose settings /Resetting resets (WMI, Windows only).
+        /// </summary>
+        public Func<IEnumerable<string>> LocalAccounts = CommonFunc.GetLocalAccounts;
+
+        /// <summary>
         /// アプリケーション(CALVETO.PseudoInstaller.exe)があるフォルダのパス
         /// </summary>
         public string InstancePath => Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
 
-        private void Application_Startup(object sender, StartupEventArgs e)
+        public Installer(log4net.ILog log)
         {
-            // ログ設定
-            Environment.SetEnvironmentVariable("LogFolder", GlobalParams.LogFolderPath);
-            log4net.Config.XmlConfigurator.Configure();
-            log = log4net.LogManager.GetLogger("PseudoInstallerLogger");
+            this.log = log;
+        }
 
-            // 引数でコマンドを取得する
-            string[] args = Environment.GetCommandLineArgs();
+        public int Run(string[] args)
+        {
             // args[0] is the executable path, so the command itself is args[1]; fewer than two
             // entries means no command was given.
             if (args.Length < 2)
             {
                 log.Info($"errorCode:{NO_ARGS}");
                 log.Info($"{PseudoInstaller.Properties.Resources.MsgNoArgs}");
-                Current.Shutdown(NO_ARGS);
-                return;
+                return NO_ARGS;
             }
 
             // 引数からコマンドを読み取る
@@ -109,8 +129,7 @@ namespace PseudoInstaller
             {
                 log.Info($"errorCode:{INVALID_COMMAND}");
                 log.Info($"{PseudoInstaller.Properties.Resources.MsgInvalidCommand}");
-                Current.Shutdown(INVALID_COMMAND);
-                return;
+                return INVALID_COMMAND;
             }
 
             // 日時リセット処理はサーバ認証不要なので先に処理しておく
@@ -126,9 +145,7 @@ namespace PseudoInstaller
                     log.Info($"{errorMessage}");
                 }
 
-                Current.Shutdown(errorCode);
-
-                return;
+                return errorCode;
             }
 
             // サーバー情報を取得
@@ -137,8 +154,7 @@ namespace PseudoInstaller
             {
                 log.Info($"errorCode:{FAILED_TO_READ_SERVER_INFO}");
                 log.Info($"{PseudoInstaller.Properties.Resources.MsgFailedToReadServerInfo}");
-                Current.Shutdown(FAILED_TO_READ_SERVER_INFO);
-                return;
+                return FAILED_TO_READ_SERVER_INFO;
             }
             string serverUrl = string.Format(GlobalParams.CLIENT_CONNECTION_URL,
                 serverInfo.ConnectBySsl ? "https" : "http",
@@ -155,8 +171,7 @@ namespace PseudoInstaller
                 {
                     log.Info($"errorCode:{ALREADY_EXIST_CLIENT_KEY}");
                     log.Info($"{PseudoInstaller.Properties.Resources.MsgAlreadyExistClientKey}");
-                    Current.Shutdown(ALREADY_EXIST_CLIENT_KEY);
-                    return;
+                    return ALREADY_EXIST_CLIENT_KEY;
                 }
 
                 // インストールの場合
@@ -172,8 +187,7 @@ namespace PseudoInstaller
                     // サーバーには通知済みで、デバイス制御はすでに無効になっている
                     log.Info($"errorCode:{NO_AUTHORITY_TO_INSTALL}");
                     log.Info($"{PseudoInstaller.Properties.Resources.MsgNoAuthorityToInstall}");
-                    Current.Shutdown(NO_AUTHORITY_TO_INSTALL);
-                    return;
+                    return NO_AUTHORITY_TO_INSTALL;
                 }
                 else
                 {
@@ -189,8 +203,7 @@ namespace PseudoInstaller
                 // with detail 3 gives 0xFFFB + (3 << 16) = 0x3FFFB. A caller must mask and shift
                 // the same way to split them; the sign of a negative result code is not kept in
                 // the low half.
-                Current.Shutdown(((errorCode & 0xFFFF) + ((detailError & 0xFFFF) << 16)));
-                return;
+                return ((errorCode & 0xFFFF) + ((detailError & 0xFFFF) << 16));
             }
 
             // アンインストールの場合
@@ -203,7 +216,7 @@ namespace PseudoInstaller
                 log.Info($"{message}");
             }
 
-            Current.Shutdown(error);
+            return error;
         }
 
         /// <summary>
@@ -508,7 +521,7 @@ namespace PseudoInstaller
                 string localAppDataPath = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
 
                 // システムに存在するローカルアカウント一覧を取得
-                var accounts = CommonFunc.GetLocalAccounts();
+                var accounts = LocalAccounts();
 
                 // ユーザ設定ファイルのパスからユーザアカウントのAppData\Localを特定する
                 foreach (var account in accounts)
@@ -528,7 +541,7 @@ namespace PseudoInstaller
                     var userStorageManager = new UserStorageManager();
                     userStorageManager.Initialize(m => log.Info(m), userLocalAppDataPath);
                     var userSettings = default(UserSettings);
-                    userStorageManager.ReadUserSetting(ref userSettings);
+                    userStorageManager.ReadUserSetting(out userSettings);
                     // An unreadable settings file skips only that user; the loop continues with
                     // the next account.
                     if (userSettings == null)

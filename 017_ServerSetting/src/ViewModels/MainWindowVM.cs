@@ -8,7 +8,7 @@ using ServerSetting;
 using ServerSetting.Properties;
 using AutoDailyDevKit;
 using NorlaDor;
-using NorlaDor.HttpUtility;
+using static NorlaDor.HttpUtility;
 using NorlaDor.UI;
 
 namespace ServerSetting.ViewModels
@@ -261,7 +261,7 @@ namespace ServerSetting.ViewModels
 		{
 			if (!StringUtility.IsHostNameOrIpAddress(HostAddress) || !StringUtility.IsPort(Port))
 			{
-				MessageBox.Show(string.Format(Resources.UiMsgInputHostOrPort), GlobalParams.ProductName);
+				MessageBox.Show(string.Format(Resources.UiMsgInputHostOrPort), AutoDailyDevKit.GlobalParams.ProductName);
 				return;
 			}
 
@@ -271,7 +271,7 @@ namespace ServerSetting.ViewModels
             {
                 if (!StringUtility.IsHostNameOrIpAddress(ProxyAddress) || !StringUtility.IsPort(ProxyPort))
                 {
-                    MessageBox.Show(string.Format(Resources.UiMsgInputProxyHostOrPort), GlobalParams.ProductName);
+                    MessageBox.Show(string.Format(Resources.UiMsgInputProxyHostOrPort), AutoDailyDevKit.GlobalParams.ProductName);
                     return;
                 }
             }
@@ -279,7 +279,7 @@ namespace ServerSetting.ViewModels
             // Only an empty user name is rejected here; a null ProxyUser would pass this check.
             if (ProxyAuthentication && ProxyUser == "")
             {
-                MessageBox.Show(string.Format(Resources.UiMsgInputProxyAccountId), GlobalParams.ProductName);
+                MessageBox.Show(string.Format(Resources.UiMsgInputProxyAccountId), AutoDailyDevKit.GlobalParams.ProductName);
                 return;
             }
 
@@ -315,7 +315,7 @@ namespace ServerSetting.ViewModels
 					int returnCode = 0;
 					try
 					{
-						if (CommonFunc.LaunchPseudoInstaller(args, ref returnCode, ref detailError))
+						if (AutoDailyDevKit.CommonFunc.LaunchPseudoInstaller(args, out returnCode, out detailError))
 						{
 							// Installer return code 0 becomes process exit code 1 and 100 passes
 							// through as 100; any other code leaves the exit code unchanged.
@@ -386,7 +386,7 @@ namespace ServerSetting.ViewModels
 				}
 				// The code is passed as a format argument so resource strings may include it as
 				// {0}.
-				MessageBox.Show(string.Format(msg, detailError), GlobalParams.ProductName);
+				MessageBox.Show(string.Format(msg, detailError), AutoDailyDevKit.GlobalParams.ProductName);
 				return;
 			}
 
@@ -416,7 +416,7 @@ namespace ServerSetting.ViewModels
 			// Values saved by a previous run replace the defaults above; if reading fails, the
 			// defaults stay.
 			ServerInfos serverInfos;
-			if (CommonFunc.GetServerInfosFromReg(out serverInfos))
+			if (AutoDailyDevKit.CommonFunc.GetServerInfosFromReg(out serverInfos))
 			{
 				HostAddress = serverInfos.Host;
 				Port = serverInfos.Port.ToString();
