@@ -17,7 +17,7 @@ namespace TalviRia.Monitor
     /// クライアント負荷計測
     /// </summary>
     [ExportMonitorPlugIn,
-ExportClientLoad, MonitoringId(MonitoringId.CLIENT_LOAD),
+ExportClientLoad, MonitoringId(MonitoringId.ClientLoad),
 PartCreationPolicy(CreationPolicy.Shared)]
     public class ClientLoadManager : IMonitorPlugIn, IClientLoad, IPartImportsSatisfiedNotification
     {
@@ -31,7 +31,7 @@ PartCreationPolicy(CreationPolicy.Shared)]
         #endregion
 
         #region フィールド変数
-        MonitoringPriority monitoringPriority = MonitoringPriority.NORMAL;
+        MonitoringPriority monitoringPriority = MonitoringPriority.Normal;
 
         private byte measureType = 1;
         private int interval = 60; // ポリシーから取得。秒

@@ -154,7 +154,7 @@ namespace ADMonitorPlugIn
 
 		public interface ISoftOperation
 		{
-			void SetParameter(Action setGenerateHtmlFlag, Action<AutoDailyStorage.SoftOperation> addSoftOperationInfo, Action<int> removeSoftOperationInfo,
+			void SetParameter(Action setGenerateHtmlFlag, Action<TalviRia.SoftOperationInfo> addSoftOperationInfo, Action<int> removeSoftOperationInfo,
 				Func<string, string, string, bool, TalviRia.AlertInfo, int> sendAlertData);
 		}
 

@@ -1,7 +1,6 @@
 using ADMonitorPlugIn;
 using ADMonitorPlugIn.SpecificInterface;
 
-using AutoDaily.Monitor;
 using AutoDaily.StorageManager;
 using TalviRia.StorageManager;
 

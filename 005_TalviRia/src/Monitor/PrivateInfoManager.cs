@@ -11,7 +11,6 @@ using ADMonitorPlugIn;
 using ADMonitorPlugIn.SpecificInterface;
 using adjson;
 using AutoDailyDevKit;
-using Monitor;
 using NorlaDor;
 
 namespace TalviRia.Monitor
@@ -22,7 +21,7 @@ namespace TalviRia.Monitor
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class PrivateInfoManager : IMonitorPlugIn, IPrivateInfo, IPartImportsSatisfiedNotification
     {
-        private ADMonitorPlugIn.MonitoringPriority monitoringPriority = ADMonitorPlugIn.MonitoringPriority.AboveRegular;  // スレッドの優先度
+        private ADMonitorPlugIn.MonitoringPriority monitoringPriority = ADMonitorPlugIn.MonitoringPriority.AboveNormal;  // スレッドの優先度
 
         public GetInfoApi.ScanSetting ScanSetting { get; set; }
 

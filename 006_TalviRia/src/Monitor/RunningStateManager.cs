@@ -32,7 +32,7 @@ namespace TalviRia.Monitor
 
         private Func<string> ServerUrl { get; set; }
 
-        private MonitoringPriority monitoringPriority = MonitoringPriority.GENELAL;
+        private MonitoringPriority monitoringPriority = MonitoringPriority.Normal;
 
         /// <summary>
         /// MEF calls this once all imports are set; a missing Message callback stops composition
