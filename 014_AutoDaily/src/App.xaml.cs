@@ -28,9 +28,7 @@ using AutoDaily.ViewModels;
 using MailSend;
 using CommandsToAutoDailyServer;
 using ADMonitorImporter;
-using ADMonitor.FileOperation;
 using NorlaDor;
-using SQLite;
 using AutoDailyStorage;
 using System.Threading.Tasks;
 using AutoDaily.Helper;
@@ -1132,7 +1130,7 @@ namespace AutoDaily
                     return;
                 }
                 // 設定ファイルが無い場合
-                AutoDailyDevKit.CommonFunc.GetServerInfosFromReg(ref serverInfos);
+                AutoDailyDevKit.CommonFunc.GetServerInfosFromReg(out serverInfos);
                 if (String.IsNullOrEmpty(serverInfos.Host))
                 {
                     MessageBox.Show(AutoDaily.Properties.Resources.UiMsgNeedHostAndPort, GlobalParams.ProductName);
@@ -1283,10 +1281,10 @@ namespace AutoDaily
         {
             if (
                 setting.Uses == true &&
-                setting.UsbMode == UsbMode.ENABLE &&
-                setting.CDvdMode == UsbMode.ENABLE &&
-                setting.WpdMode == UsbMode.ENABLE &&
-                setting.EncMode == EncryptionMode.NO &&
+                setting.UsbMode == UsbMode.Accessable &&
+                setting.CDvdMode == UsbMode.Accessable &&
+                setting.WpdMode == UsbMode.Accessable &&
+                setting.EncMode == EncryptionMode.None &&
                 setting.WhiteList.Count == 0
             )
             {
@@ -1328,28 +1326,28 @@ namespace AutoDaily
                 FltSetting ntAuthSetting = new FltSetting
                 {
                     Uses = true,
-                    UsbMode = UsbMode.ENABLE,
-                    CDvdMode = UsbMode.ENABLE,
-                    WpdMode = UsbMode.ENABLE,
-                    EncMode = EncryptionMode.NO,
+                    UsbMode = UsbMode.Accessable,
+                    CDvdMode = UsbMode.Accessable,
+                    WpdMode = UsbMode.Accessable,
+                    EncMode = EncryptionMode.None,
                 };
 
                 FltSetting lastUselogSetting = new FltSetting
                 {
                     Uses = true,
-                    UsbMode = UsbMode.ENABLE,
-                    CDvdMode = UsbMode.ENABLE,
-                    WpdMode = UsbMode.ENABLE,
-                    EncMode = EncryptionMode.NO,
+                    UsbMode = UsbMode.Accessable,
+                    CDvdMode = UsbMode.Accessable,
+                    WpdMode = UsbMode.Accessable,
+                    EncMode = EncryptionMode.None,
                 };
 
                 FltSetting latestConfSetting = new FltSetting
                 {
                     Uses = true,
-                    UsbMode = UsbMode.ENABLE,
-                    CDvdMode = UsbMode.ENABLE,
-                    WpdMode = UsbMode.ENABLE,
-                    EncMode = EncryptionMode.NO,
+                    UsbMode = UsbMode.Accessable,
+                    CDvdMode = UsbMode.Accessable,
+                    WpdMode = UsbMode.Accessable,
+                    EncMode = EncryptionMode.None,
                 };
 
                 // The device-control logs are copied into Backup, which DeviceconfRestoringEnd

@@ -3,18 +3,17 @@ using System.Linq;
 using System.Windows;
 using MailSend;
 using AutoDailyDevKit;
-using LapisClient;
 
 namespace AutoDaily {
     public class SmtpInfoCreator : ISmtpInfoCreator {
         #region ISmtpInfoCreator メンバ
 
-        public SmtpInfo Create(EnumReportType reportType, string subject) {
+        public MailSend.SmtpInfo Create(EnumReportType reportType, string subject) {
             //  設定ファイルにSMTPサーバを指定するように修正（No.15118追加開始）
             UserSettings us = GlobalSettings.User;
             // smtpInfoにOAuth設定を追加
-            SmtpInfo smtp = new SmtpInfo() {
-                useGmailOAuth = us.CheckedType == EnumSettingType.GMAIL
+            MailSend.SmtpInfo smtp = new MailSend.SmtpInfo() {
+                useGmailOAuth = us.CheckedType == EnumSettingType.GMAIL_OAUTH
             };
 
             // For Gmail OAuth only the flag is set here; host, port and credentials keep
@@ -33,7 +32,7 @@ namespace AutoDaily {
 
                 UInt16.TryParse(us.SmtpInfoList[index].PopPortAddress, out popPort);
 
-                smtp = new SmtpInfo() {
+                smtp = new MailSend.SmtpInfo() {
                     useGmailOAuth = us.UseGmailOAuth,
                     userName = us.SmtpInfoList[index].UserName,
                     userMailAddress = us.SmtpInfoList[index].MailAddress,

@@ -42,11 +42,9 @@ namespace AutoDaily {
             AdminMessages = new ObservableCollection<AdminMessage>();
 
             // LapisDBが無い場合は作る
-            string commandText = string.Format("CREATE TABLE {0}(id INTEGER PRIMARY KEY, dateTimeReceived DATETIME UNIQUE NOT NULL, title TEXT, message TEXT, messageConfirmed Boolean, dateTimeConfirmed DATETIME UNIQUE NOT NULL, fileUrl TEXT, fileName TEXT, sender TEXT)",
-                                               "AdminMessage");
             // Runs before the read so that a newly created database file already has the
-            // AdminMessage table.
-            DatabaseManager.CreateTable(ConnectionString, "AdminMessage", commandText);
+            // AdminMessage table, with the columns of AdminMessageStorageManager that stores the messages.
+            NorlaDor.Singleton<AutoDaily.StorageManager.AdminMessageStorageManager>.Instance.Start();
 
             using (System.Data.SQLite.SQLiteConnection connection = new System.Data.SQLite.SQLiteConnection(ConnectionString)) {
                 try {

@@ -171,6 +171,14 @@ namespace AutoDaily.StorageManager
             }
         }
 
+        public override void AddAll(IEnumerable<AdminMessage> infos)
+        {
+            foreach (var info in infos)
+            {
+                Add(info);
+            }
+        }
+
         public override void Remove()
         {
             lock (_LockObj)

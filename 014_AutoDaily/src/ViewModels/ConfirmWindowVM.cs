@@ -3,7 +3,6 @@ using Livet;
 using Livet.Commands;
 using Livet.Messaging;
 using Livet.Messaging.Windows;
-using CALVETO.CALVETOReader;
 using AutoDailyDevKit;
 using System.Reflection;
 using NorlaDor;

@@ -45,7 +45,7 @@ namespace AutoDaily.ViewModels
             AddMailCommand = new RelayCommand((arg) =>
             {
                 // Invalid addresses are ignored without any message.
-                if (!this.MailAddress.IsMailAddress())
+                if (!StringUtility.IsMailAddress(this.MailAddress))
                 {
                     return;
                 }

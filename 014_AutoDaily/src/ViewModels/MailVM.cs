@@ -311,7 +311,7 @@ namespace AutoDaily.ViewModels
         {
             // Google API has no manually entered account data, so the fields keep showing the
             // previous provider's values. Editing them now would write into the GoogleApi entry.
-            if (settingType == EnumSettingType.GoogleApi)
+            if (settingType == EnumSettingType.GMAIL_OAUTH)
             { // GG API はアカウント情報を手入力しない (逆にさせない)
                 return;
             }
@@ -358,7 +358,7 @@ namespace AutoDaily.ViewModels
             var result = true;
 
             // Google を選択しているときは未認証の場合実行不可とする
-            if (CheckedType == EnumSettingType.GoogleApi)
+            if (CheckedType == EnumSettingType.GMAIL_OAUTH)
             {
                 result = MailSend.MailSend.HasGmailOAuthAuthorized;
             }

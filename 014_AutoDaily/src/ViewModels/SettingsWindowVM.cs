@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Globalization;
-using AutoDaily.Models;
 using TalviRia;
 using System.IO;
 using AutoDailyDevKit;

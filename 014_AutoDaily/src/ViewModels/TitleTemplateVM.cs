@@ -3,7 +3,6 @@ using Livet.Commands;
 using Livet.Messaging;
 using Livet.Messaging.Windows;
 using System.Windows.Input;
-using CALVETO.CALVETOReader;
 using AutoDailyDevKit;
 using NorlaDor;
 

@@ -2,7 +2,6 @@ using Livet;
 using Livet.Commands;
 using Livet.Messaging;
 using Livet.Messaging.Windows;
-using CALVETO.CALVETOReader;
 using AutoDailyDevKit;
 using MailSend;
 using System.Windows;

@@ -1,7 +1,6 @@
 using AutoDailyDevKit;
 using TalviRia;
-using AutoDailyLogger;
-using AutoDailyUtility;
+using static AutoDaily.AutoDailyLogger;
 using Livet;
 using Livet.Commands;
 using Livet.Messaging;

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Security;
+using System.Text;
+using System.Threading.Tasks;
+using AutoDaily.LogReaderWriter;
+using AutoDailyStorage;
+using GenHTML;
+using HtmlResources = GenHTML.Properties.Resources;
+
+namespace AutoDaily
+{
+    /// <summary>
+    /// 日報・週報・月報を IInfoReader から作って送信し、結果をメール送信履歴に残す
+    /// </summary>
+    public static class MailSendWrapper
+    {
+        /// <summary>
+        /// 送信 (テストメール、Google 認証を含む) を一度に一つにする
+        /// </summary>
+        public static readonly object LockObj = new object();
+
+        /// <summary>
+        /// 別スレッドで送信し、終わったら completed に成否を渡す。送信を始められなければ false。
+        /// </summary>
+        public static bool SendAsync(SendReportInfo info, IInfoReader infoReader, ISmtpInfoCreator smtpInfoCreator, Action<bool> completed)
+        {
+            if (infoReader == null || smtpInfoCreator == null)
+            {
+                return false;
+            }
+            Task.Factory.StartNew(() =>
+            {
+                var success = false;
+                try
+                {
+                    lock (LockObj)
+                    {
+                        success = Send(info, infoReader, smtpInfoCreator);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    AutoDailyLogger.Log.Error("MailSendWrapper error", ex);
+                }
+                completed?.Invoke(success);
+            });
+            return true;
+        }
+
+        private static bool Send(SendReportInfo info, IInfoReader infoReader, ISmtpInfoCreator smtpInfoCreator)
+        {
+            var header = new HeaderInfo
+            {
+                pcName = Environment.MachineName,
+                userName = Environment.UserName,
+                OS = TalviRia.GetInfoApi.GetOSCaption(),
+                RAM = TalviRia.GetInfoApi.GetPhysicalMemory(),
+                IP = TalviRia.GetInfoApi.GetFirstIPAddress(),
+                MAC = TalviRia.GetInfoApi.GetAllMacAddresses().FirstOrDefault(),
+            };
+            string html, plain;
+            var ret = -1;
+            if (MakeReport(info, infoReader, header, out html, out plain))
+            {
+                ret = MailSend.MailSend.send((int)info.Type, html, plain, info.AttachedFileContent, smtpInfoCreator.Create(info.Type, info.Subject),
+                    m => AutoDailyLogger.Log.Info(m.TrimEnd('\r', '\n')));
+            }
+            MailLogReaderWriter.Write(DateTime.Now, info.Type, ret == 0 ? Properties.Resources.UiTextMailSubmitted : $"{Properties.Resources.UiTextMailSubmitFailed} ({ret})");
+            return ret == 0;
+        }
+
+        /// <summary>
+        /// 作業時間、アプリケーション使用状況、印刷ログ、コメントを HTML と本文 (テキスト) にする
+        /// </summary>
+        private static bool MakeReport(SendReportInfo info, IInfoReader reader, HeaderInfo header, out string html, out string plain)
+        {
+            html = plain = null;
+            List<WorkInfo> days;
+            List<WindowWorkInfo> windows;
+            PrinterLogInfo printerLog;
+            int ret;
+            if (info.Type == EnumReportType.DAILY)
+            {
+                DailyInfo daily;
+                ret = reader.GetDailyInfo(info.Target, out daily) + reader.GetDailyPrinterLogInfo(info.Target, out printerLog);
+                days = daily == null ? null : new List<WorkInfo> { daily.WorkInfo };
+                windows = daily?.WindowWorkInfoList;
+            }
+            else if (info.Type == EnumReportType.WEEKLY)
+            {
+                WeeklyInfo weekly;
+                ret = reader.GetWeeklyInfo(info.Target, out weekly) + reader.GetWeeklyPrinterLogInfo(info.Target, out printerLog);
+                days = weekly?.WorkInfoList;
+                windows = weekly?.WindowWorkInfoList;
+            }
+            else
+            {
+                MonthlyInfo monthly;
+                ret = reader.GetMonthlyInfo(info.Target, out monthly) + reader.GetMonthlyPrinterLogInfo(info.Target, out printerLog);
+                days = monthly?.WorkInfoList;
+                windows = monthly?.WindowWorkInfoList;
+            }
+            if (ret != 0)
+            {
+                AutoDailyLogger.Log.Error($"report data read error type:{info.Type}");
+                return false;
+            }
+
+            var tables = new List<Tuple<string, string[], IEnumerable<string[]>>>
+            {
+                Tuple.Create(Properties.Resources.UiTextPcName, new[] { Properties.Resources.UiTextPcName, Properties.Resources.UiTextUserName, "OS", "RAM", "IP", "MAC" },
+                    (IEnumerable<string[]>)new[] { new[] { header.pcName, header.userName, header.OS, header.RAM, header.IP, header.MAC } }),
+                Tuple.Create(Properties.Resources.UiTextWorkingReports, new[] { Properties.Resources.UiTextDate, "開始", "終了", "操作時間" },
+                    days.Where(d => d.SumOfManipulationTime > 0).Select(d => new[] { Date(d.StartTime), d.StartTime.ToString("HH:mm", CultureInfo.InvariantCulture), d.EndTime.ToString("HH:mm", CultureInfo.InvariantCulture), Minutes(d.SumOfManipulationTime) })),
+                Tuple.Create(Properties.Resources.UiTextAppName, new[] { Properties.Resources.UiTextAppName, "操作時間" },
+                    windows.OrderByDescending(w => w.SumOfManipulationTime).Select(w => new[] { w.WindowTitle, Minutes(w.SumOfManipulationTime) })),
+                Tuple.Create(Properties.Resources.UiTextPrintHistory, new[] { Properties.Resources.UiTextPrintTime, Properties.Resources.UiTextDocumentName, Properties.Resources.UiTextPageNum,
+                    Properties.Resources.UiTextPrinterName, Properties.Resources.UiTextColor, Properties.Resources.UiTextPrintSide, Properties.Resources.UiTextWatermark },
+                    printerLog.PrinterLogList.Select(p => new[] { p.OperationDateTime.ToString(GlobalParams.DATE_TIME_FORMAT, CultureInfo.InvariantCulture), p.Title, p.PageNum.ToString(), p.PrinterName,
+                        p.Color ? HtmlResources.HTML_PrintColor_Color : HtmlResources.HTML_PrintColor_Mono, p.Duplex ? HtmlResources.HTML_Duplex_Both : HtmlResources.HTML_Duplex_One,
+                        p.DoWatermarkPrint ? HtmlResources.HTML_Watermark_Exist : HtmlResources.HTML_Watermark_Nothing })),
+            };
+
+            var h = new StringBuilder($"<html lang=\"{HtmlResources.Language}\"><head><meta charset=\"utf-8\"><title>{E(info.Subject)}</title></head><body><h1>{E(info.Subject)}</h1>\r\n");
+            var t = new StringBuilder(info.Subject + "\r\n");
+            foreach (var table in tables)
+            {
+                h.Append($"<h2>{E(table.Item1)}</h2><table border=\"1\"><tr>{string.Concat(table.Item2.Select(c => $"<th>{E(c)}</th>"))}</tr>\r\n");
+                t.Append($"\r\n[{table.Item1}]\r\n{string.Join("\t", table.Item2)}\r\n");
+                foreach (var row in table.Item3)
+                {
+                    h.Append($"<tr>{string.Concat(row.Select(c => $"<td>{E(c)}</td>"))}</tr>\r\n");
+                    t.Append(string.Join("\t", row) + "\r\n");
+                }
+                h.Append("</table>\r\n");
+            }
+            h.Append($"<h2>{E(Properties.Resources.UiTextComment)}</h2><p>{E(info.Comment)}</p></body></html>");
+            t.Append($"\r\n[{Properties.Resources.UiTextComment}]\r\n{info.Comment}\r\n");
+            html = h.ToString();
+            plain = t.ToString();
+            return true;
+        }
+
+        private static string E(string text)
+        {
+            return SecurityElement.Escape(text ?? "");
+        }
+
+        private static string Date(DateTime dateTime)
+        {
+            return string.Format(HtmlResources.Date_Format01, dateTime.Year, dateTime.Month, dateTime.Day);
+        }
+
+        private static string Minutes(int minutes)
+        {
+            return minutes + HtmlResources.Date_Minute;
+        }
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using TalviRia;
+
+namespace AutoDaily.StorageManager
+{
+    /// <summary>
+    /// サーバへ送れなかった接続中 Wi-Fi の情報 (WifiInfoLog)。送信できたら全件削除する。
+    /// </summary>
+    public class WifiInfoStorageManager : BaseStorageManager<WifiInfo>
+    {
+        private string _CreateTableQuery;
+        private string _AddQuery;
+
+        protected override string TableName { get; } = "WifiInfoLog";
+
+        /// <summary>
+        /// SQLite 対応前のログはない
+        /// </summary>
+        protected override string FilePath { get; } = "";
+
+        protected override string CreateTableQuery
+        {
+            get
+            {
+                if (_CreateTableQuery != null)
+                {
+                    return _CreateTableQuery;
+                }
+
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("CREATE TABLE {0}( ");
+                builder.AppendLine("    id INTEGER PRIMARY KEY AUTOINCREMENT");
+                builder.AppendLine("    , dateTimeReceived DATETIME NOT NULL");
+                builder.AppendLine("    , ssid TEXT NOT NULL");
+                builder.AppendLine("    , bssid TEXT NOT NULL");
+                builder.AppendLine("    , authentication INTEGER NOT NULL");
+                builder.AppendLine("    , channel TEXT NOT NULL");
+                builder.AppendLine("    , authString TEXT NOT NULL");
+                builder.AppendLine("    , managerSent INTEGER DEFAULT 0");
+                builder.AppendLine(")");
+
+                _CreateTableQuery = String.Format(builder.ToString(), TableName);
+
+                return _CreateTableQuery;
+            }
+        }
+
+        protected override string AddQuery
+        {
+            get
+            {
+                if (_AddQuery != null)
+                {
+                    return _AddQuery;
+                }
+
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("INSERT INTO {0}( ");
+                builder.AppendLine("    dateTimeReceived, ssid, bssid, authentication, channel, authString");
+                builder.AppendLine(") ");
+                builder.AppendLine("VALUES ( '{1}', '{2}', '{3}', {4}, '{5}', '{6}' )");
+
+                _AddQuery = builder.ToString();
+
+                return _AddQuery;
+            }
+        }
+
+        public override void Add(WifiInfo info)
+        {
+            lock (_LockObj)
+            {
+                var query = String.Format(
+                    AddQuery
+                    , TableName
+                    , info.OperationDateTime.ToString(GlobalParams.DATE_TIME_SQLITE_FORMAT, new CultureInfo("en-US"))
+                    , Quote(info.Ssid)
+                    , Quote(info.Bssid)
+                    , info.Authentication
+                    , Quote(info.Channel)
+                    , Quote(info.AuthString)
+                    );
+
+                if (!DatabaseManager.ExecuteNonQuery(ConnectionString, query))
+                {
+                    throw new Exception("ログ情報追加エラー");
+                }
+            }
+        }
+
+        public override void AddAll(IEnumerable<WifiInfo> infos)
+        {
+            foreach (var info in infos)
+            {
+                Add(info);
+            }
+        }
+
+        /// <summary>
+        /// 全件削除
+        /// </summary>
+        public override void Remove()
+        {
+            lock (_LockObj)
+            {
+                DatabaseManager.ExecuteNonQuery(ConnectionString, $"DELETE FROM {TableName}");
+            }
+        }
+
+        private static string Quote(string value)
+        {
+            return (value ?? "").Replace("'", "''");
+        }
+    }
+}

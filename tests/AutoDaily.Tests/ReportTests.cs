@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using AutoDaily.LogReaderWriter;
+using AutoDaily.ViewModels;
+using AutoDailyDevKit;
+using MailSend.Tests;
+using TalviRia;
+using Xunit;
+
+namespace AutoDaily.Tests
+{
+    public class ReportTests : SettingFolder
+    {
+        private static bool Submit(AutoDailyStorage.StorageManager storage, string comment)
+        {
+            bool? result = null;
+            Assert.True(MailSendWrapper.SendAsync(new SendReportInfo
+            {
+                Type = EnumReportType.DAILY, Target = DateTime.Now, Comment = comment, AttachedFileContent = "",
+                Subject = CommonFunc.ReplaceTitleTemplate("日報 %DATE% %COMPUTERNAME%", DateTime.Now),
+            }, storage, new SmtpInfoCreator(), ok => result = ok));
+            WaitUntil(() => result.HasValue);
+            return result.Value;
+        }
+
+        /// <summary>
+        /// What DailyReportWindowVM's command does after reading the store from App.Current (WPF, not here).
+        /// </summary>
+        [Fact]
+        public void ReportNowMailsTheDaysWorkAndPrintsAndLogsEachResult()
+        {
+            var storage = new AutoDailyStorage.StorageManager(GlobalParams.SettingFolderPath) { PrinterLogReader = new PrinterLogReader() };
+            storage.AddSoftOperationInfo(SoftOperationInfo.Create(DateTime.Now, "", "表計算", "1.0", "calc.exe", "", @"C:\calc.exe", "", "表計算"));
+            var printLog = $"Data Source={GlobalParams.PrinterStoragePath};";
+            DatabaseManager.CreateTable(printLog, "PrinterLog", "CREATE TABLE PrinterLog(accessTime DATETIME, size TEXT, title TEXT, pageNum INT, printerName TEXT, color BIT, duplex BIT, exePath TEXT, doWatermarkPrint BIT, managerSent INT)");
+            DatabaseManager.ExecuteNonQuery(printLog, $"INSERT INTO PrinterLog VALUES ('{DateTime.Now:yyyy-MM-dd HH:mm:ss}', 'A4', '見積書', 3, 'LBP', 1, 0, 'word.exe', 0, 0)");
+            GlobalSettings.User.DestAddressList[0].Add(new DestAddress { MailAddress = "boss@example.com", SendType = EnumSendType.TO });
+
+            using (var server = new SmtpServer())
+            {
+                UseSmtp(server.Port);
+                Assert.True(Submit(storage, "本日の作業"));
+                var mail = server.Messages().Single();
+                Assert.Equal("boss@example.com", mail.To.Mailboxes.Single().Address);
+                Assert.Equal($"日報 {DateTime.Now.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture)} {Environment.MachineName}", mail.Subject);
+                Assert.Contains("表計算", mail.HtmlBody);
+                Assert.Contains("見積書\t3\tLBP\tカラー", mail.TextBody);
+                Assert.Contains("本日の作業", mail.TextBody);
+            }
+            UseSmtp(SmtpServer.FreePort());
+            Assert.False(Submit(storage, ""));
+
+            var log = new List<dynamic>();
+            MailLogReaderWriter.Read(log.Add);
+            Assert.Equal(2, log.Count);
+            Assert.All(log, i => Assert.Equal(EnumReportType.DAILY, (EnumReportType)i.ReportType));
+            Assert.Equal(Properties.Resources.UiTextMailSubmitted, log[0].Message);
+            Assert.StartsWith(Properties.Resources.UiTextMailSubmitFailed, (string)log[1].Message);
+        }
+
+        [Fact]
+        public void GmailOAuthSelectionSendsThroughGoogleAndWeeklyMayTakeTheDailyRecipients()
+        {
+            var user = GlobalSettings.User;
+            user.DestAddressList[0].Add(new DestAddress { MailAddress = "d@example.com", SendType = EnumSendType.CC });
+            user.UseDailySettingByWeekly = true;
+            user.CheckedType = EnumSettingType.GMAIL_OAUTH;
+            var info = new SmtpInfoCreator().Create(EnumReportType.WEEKLY, "週報");
+            Assert.True(info.useGmailOAuth);
+            Assert.Equal(new[] { "d@example.com" }, info.cc);
+
+            user.CheckedType = EnumSettingType.GMAIL;
+            info = new SmtpInfoCreator().Create(EnumReportType.MONTHLY, "月報");
+            Assert.False(info.useGmailOAuth);
+            Assert.Equal("smtp.gmail.com", info.smtpHost);
+            Assert.Empty(info.cc);
+        }
+
+        [Fact]
+        public void TestMailReachesTheServerAndTheWindowShowsTheLog()
+        {
+            using (var server = new SmtpServer())
+            {
+                UseSmtp(server.Port);
+                var vm = new TestMailLogWindowVM();
+                vm.Initialize();
+                WaitUntil(() => !vm.InProgress);
+                Assert.Equal("me@example.com", server.Messages().Single().To.Mailboxes.Single().Address);
+                Assert.Contains(MailSend.Properties.Resources.LogMessage_SmtpConnectOk, vm.TestMailText);
+            }
+        }
+    }
+}
