@@ -9,6 +9,7 @@ namespace AutoDaily.ViewModels
     public class MainWindowVM : ViewModel
     {
         private MailslotReceiver showAppReceiver;
+        private MailslotReceiver appExitReceiver;
 
         public IMainVew View { get; set; }
 
@@ -26,6 +27,16 @@ namespace AutoDaily.ViewModels
                     ShowApp();
                 }
             });
+
+            // 管理者設定などが CommonFunc.EndCurrentSessionProcess で書く終了要求を受ける
+            appExitReceiver = MailslotReceiver.Create(AutoDailyDevKit.GlobalParams.PASOLOG_EXIT_MAILSLOT_NAME, m => AutoDailyLogger.Log.Info(m));
+            appExitReceiver.Init<AppExitInfo>(info =>
+            {
+                if (info.appExit)
+                {
+                    ExitApp();
+                }
+            });
         }
 
         public void ShowApp()
@@ -40,6 +51,8 @@ namespace AutoDaily.ViewModels
         {
             showAppReceiver?.Uninit();
             showAppReceiver = null;
+            appExitReceiver?.Uninit();
+            appExitReceiver = null;
             Helper.ManagerHelper.Instance.Stop();
             View?.ExitApp();
         }
