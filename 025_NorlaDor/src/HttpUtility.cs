@@ -75,7 +75,10 @@ namespace NorlaDor
             }
         }
 
-        private static HttpWebRequest CreateRequest(string url, string cookie, CookieContainer cookieContainer, ProxySettings proxySettings)
+        /// <summary>
+        /// Cookie と手動プロキシを設定した要求
+        /// </summary>
+        public static HttpWebRequest CreateRequest(string url, string cookie, CookieContainer cookieContainer, ProxySettings proxySettings)
         {
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.CookieContainer = cookieContainer;
