@@ -64,21 +64,9 @@ namespace TalviRia
 					sb.AppendLine("    , exePath");
 					sb.AppendLine("    , doWatermarkPrint");
 					sb.AppendLine(") ");
-					sb.AppendLine("VALUES ( ");
-					// Text values sit inside single quotes, so their quotes are doubled in Add.
-					sb.AppendLine("    '{1}'");
-					sb.AppendLine("    , '{2}'");
-					sb.AppendLine("    , '{3}'");
-					sb.AppendLine("    , {4}");
-					sb.AppendLine("    , '{5}'");
-					sb.AppendLine("    , {6}");
-					sb.AppendLine("    , {7}");
-					sb.AppendLine("    , '{8}'");
-					sb.AppendLine("    , {9}");
-					sb.AppendLine(")");
-					sb.AppendLine("");
+					sb.AppendLine("VALUES ( @p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8 )");
 
-					_AddQuery = sb.ToString();
+					_AddQuery = String.Format(sb.ToString(), TableName);
 
 					return _AddQuery;
 				}
@@ -87,20 +75,17 @@ namespace TalviRia
 			public override void Add(PrintOperationInfoEx info)
 			{
 				lock (_LockObj) {
-					var query = String.Format(
-							AddQuery, TableName,
+					if (!DatabaseManager.ExecuteNonQuery(
+							ConnectionString, AddQuery,
 							info.OperationDateTime.ToString(GlobalParams.DATE_TIME_SQLITE_FORMAT, new CultureInfo("en-US")),
-							info.Size?.Replace(@"'", @"''") ?? @"",
-							info.Title?.Replace(@"'", @"''") ?? @"",
+							info.Size ?? @"",
+							info.Title ?? @"",
 							info.PageNum,
-							info.PrinterName?.Replace(@"'", @"''") ?? @"",
+							info.PrinterName ?? @"",
 							info.Color ? 1 : 0,
 							info.Duplex ? 1 : 0,
-							info.ExePath?.Replace(@"'", @"''") ?? @"",
-							info.DoWatermarkPrint ? 1 : 0
-						);
-
-					if (!DatabaseManager.ExecuteNonQuery(ConnectionString, query)) {
+							info.ExePath ?? @"",
+							info.DoWatermarkPrint ? 1 : 0)) {
 						throw new Exception(@"ログ情報追加エラー");
 					}
 				}

@@ -113,9 +113,10 @@ namespace TalviRia
         
         /// <summary>
         /// Errors are reported through Message and returned as false rather than thrown. The try
-        /// blocks in CreateTable therefore mostly catch errors from GetRecord.
+        /// blocks in CreateTable therefore mostly catch errors from GetRecord. values are bound to
+        /// @p0, @p1, ... in order.
         /// </summary>
-        public static bool ExecuteNonQuery(string connectionString, string query)
+        public static bool ExecuteNonQuery(string connectionString, string query, params object[] values)
         {
             bool bSuccess = true;
             using (SQLiteConnection dbConn = new SQLiteConnection(connectionString))
@@ -125,6 +126,10 @@ namespace TalviRia
                     using (SQLiteCommand sqliteCmd = new SQLiteCommand(dbConn.OpenAndReturn()))
                     {
                         sqliteCmd.CommandText = query;
+                        for (int i = 0; i < values.Length; i++)
+                        {
+                            sqliteCmd.Parameters.AddWithValue("@p" + i, values[i]);
+                        }
                         sqliteCmd.ExecuteNonQuery();
                     }
                 }

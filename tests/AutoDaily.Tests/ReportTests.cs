@@ -35,7 +35,7 @@ namespace AutoDaily.Tests
             storage.AddSoftOperationInfo(SoftOperationInfo.Create(DateTime.Now, "", "表計算", "1.0", "calc.exe", "", @"C:\calc.exe", "", "表計算"));
             var printLog = $"Data Source={GlobalParams.PrinterStoragePath};";
             DatabaseManager.CreateTable(printLog, "PrinterLog", "CREATE TABLE PrinterLog(accessTime DATETIME, size TEXT, title TEXT, pageNum INT, printerName TEXT, color BIT, duplex BIT, exePath TEXT, doWatermarkPrint BIT, managerSent INT)");
-            DatabaseManager.ExecuteNonQuery(printLog, $"INSERT INTO PrinterLog VALUES ('{DateTime.Now:yyyy-MM-dd HH:mm:ss}', 'A4', '見積書', 3, 'LBP', 1, 0, 'word.exe', 0, 0)");
+            DatabaseManager.ExecuteNonQuery(printLog, "INSERT INTO PrinterLog VALUES (@p0, 'A4', '見積書', 3, 'LBP', 1, 0, 'word.exe', 0, 0)", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             GlobalSettings.User.DestAddressList[0].Add(new DestAddress { MailAddress = "boss@example.com", SendType = EnumSendType.TO });
 
             using (var server = new SmtpServer())

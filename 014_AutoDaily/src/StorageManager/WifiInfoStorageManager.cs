@@ -61,9 +61,9 @@ namespace AutoDaily.StorageManager
                 builder.AppendLine("INSERT INTO {0}( ");
                 builder.AppendLine("    dateTimeReceived, ssid, bssid, authentication, channel, authString");
                 builder.AppendLine(") ");
-                builder.AppendLine("VALUES ( '{1}', '{2}', '{3}', {4}, '{5}', '{6}' )");
+                builder.AppendLine("VALUES ( @p0, @p1, @p2, @p3, @p4, @p5 )");
 
-                _AddQuery = builder.ToString();
+                _AddQuery = String.Format(builder.ToString(), TableName);
 
                 return _AddQuery;
             }
@@ -73,18 +73,15 @@ namespace AutoDaily.StorageManager
         {
             lock (_LockObj)
             {
-                var query = String.Format(
-                    AddQuery
-                    , TableName
+                if (!DatabaseManager.ExecuteNonQuery(
+                    ConnectionString
+                    , AddQuery
                     , info.OperationDateTime.ToString(GlobalParams.DATE_TIME_SQLITE_FORMAT, new CultureInfo("en-US"))
-                    , Quote(info.Ssid)
-                    , Quote(info.Bssid)
+                    , info.Ssid ?? ""
+                    , info.Bssid ?? ""
                     , info.Authentication
-                    , Quote(info.Channel)
-                    , Quote(info.AuthString)
-                    );
-
-                if (!DatabaseManager.ExecuteNonQuery(ConnectionString, query))
+                    , info.Channel ?? ""
+                    , info.AuthString ?? ""))
                 {
                     throw new Exception("ログ情報追加エラー");
                 }
@@ -108,11 +105,6 @@ namespace AutoDaily.StorageManager
             {
                 DatabaseManager.ExecuteNonQuery(ConnectionString, $"DELETE FROM {TableName}");
             }
-        }
-
-        private static string Quote(string value)
-        {
-            return (value ?? "").Replace("'", "''");
         }
     }
 }
