@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Threading.Tasks;
 using System.Windows;
 using AutoDaily.ViewModels;
 using AutoDaily.Views;
@@ -115,7 +116,36 @@ namespace AutoDaily
 
         private void UpdateCheck_Click(object sender, RoutedEventArgs e)
         {
-            new ConfirmWindow { Owner = this }.ShowDialog();
+            ShowConfirmWindow();
+        }
+
+        /// <summary>
+        /// 更新の確認画面。ConfirmWindowVM.Download は閉じる要求を出すだけなので、それで閉じられ、
+        /// 新しいバージョンがあれば MainWindowVM が別スレッドで取得してセットアップを起動する
+        /// </summary>
+        public void ShowConfirmWindow()
+        {
+            Dispatcher.Invoke(() =>
+            {
+                var window = new ConfirmWindow { Owner = this };
+                var confirm = (ConfirmWindowVM)window.DataContext;
+                var download = false;
+                confirm.Messenger.Raised += (sender, e) => download = true;
+                window.ShowDialog();
+                if (download && confirm.NewVersionExist)
+                {
+                    var vm = (MainWindowVM)DataContext;
+                    Task.Factory.StartNew(() => vm.InstallUpdate(confirm.DownloadListInfo));
+                }
+            });
+        }
+
+        /// <summary>
+        /// 隠れてダウンロードした更新があることを知らせる (閉じるとセットアップを起動する)
+        /// </summary>
+        public void ShowUpdateWindow()
+        {
+            Dispatcher.Invoke(() => new UpdateWindow { Owner = this }.ShowDialog());
         }
     }
 }

@@ -91,5 +91,43 @@ namespace AutoDaily.Tests
                 Assert.Contains(MailSend.Properties.Resources.LogMessage_SmtpConnectOk, vm.TestMailText);
             }
         }
+
+        /// <summary>
+        /// Tasks sends a report when its flag is set and its period ended after PrevDayMailSendTime: OVER_DAY at
+        /// midnight for the day before, SPECIFIED_TIME at that minute for the day itself; weeks begin on Sunday.
+        /// </summary>
+        [Fact]
+        public void ScheduledReportIsDueOnceItsPeriodEndedAfterThePreviousSend()
+        {
+            var user = GlobalSettings.User;
+            user.SubmitReport = new[] { true, false, true };
+            user.SubmitTimeType = EnumSubmitTimeType.OVER_DAY;
+            DateTime target;
+            user.PrevDayMailSendTime = new DateTime(2026, 12, 15, 10, 0, 0);
+            Assert.True(Tasks.IsReportDue(user, EnumReportType.DAILY, new DateTime(2026, 12, 16, 0, 0, 30), out target));
+            Assert.Equal(new DateTime(2026, 12, 15), target);
+            user.PrevDayMailSendTime = new DateTime(2026, 12, 16, 0, 0, 30);
+            Assert.False(Tasks.IsReportDue(user, EnumReportType.DAILY, new DateTime(2026, 12, 16, 23, 59, 0), out target));
+
+            user.SubmitTimeType = EnumSubmitTimeType.SPECIFIED_TIME;
+            user.SpecificHour = 18;
+            user.SpecificMinute = 30;
+            Assert.False(Tasks.IsReportDue(user, EnumReportType.DAILY, new DateTime(2026, 12, 16, 18, 29, 59), out target));
+            Assert.True(Tasks.IsReportDue(user, EnumReportType.DAILY, new DateTime(2026, 12, 16, 18, 30, 0), out target));
+            Assert.Equal(new DateTime(2026, 12, 16), target);
+
+            user.SubmitTimeType = EnumSubmitTimeType.OVER_DAY;
+            user.PrevDayMailSendTime = new DateTime(2026, 12, 12, 9, 0, 0);
+            Assert.False(Tasks.IsReportDue(user, EnumReportType.WEEKLY, new DateTime(2026, 12, 13, 8, 0, 0), out target));
+            user.SubmitReport[1] = true;
+            Assert.True(Tasks.IsReportDue(user, EnumReportType.WEEKLY, new DateTime(2026, 12, 13, 8, 0, 0), out target));
+            Assert.Equal(new DateTime(2026, 12, 12), target);
+            Assert.False(Tasks.IsReportDue(user, EnumReportType.WEEKLY, new DateTime(2026, 12, 12, 23, 59, 0), out target));
+
+            user.PrevDayMailSendTime = new DateTime(2026, 12, 31, 0, 1, 0);
+            Assert.False(Tasks.IsReportDue(user, EnumReportType.MONTHLY, new DateTime(2026, 12, 31, 23, 59, 0), out target));
+            Assert.True(Tasks.IsReportDue(user, EnumReportType.MONTHLY, new DateTime(2027, 1, 1, 0, 0, 30), out target));
+            Assert.Equal(new DateTime(2026, 12, 31), target);
+        }
     }
 }

@@ -13,7 +13,8 @@ namespace AutoDaily.Helper
         public static ManagerHelper Instance { get; } = new ManagerHelper();
 
         /// <summary>
-        /// MonitorImporter にプラグインが取り込む値を設定し、各監視に設定とパスを渡して監視と保存管理を開始する
+        /// MonitorImporter にプラグインが取り込む値を設定し、各監視に設定とパスを渡して監視と保存管理を開始し、
+        /// 保存期間を過ぎたログを削除する
         /// </summary>
         public void Initialize()
         {
@@ -32,6 +33,7 @@ namespace AutoDaily.Helper
             });
             importer.GetMonitor<IPrivateInfo>()?.SetParameter(GlobalParams.PRIVATE_INFO_CHECK_INTERVAL, GlobalParams.PrivateInfosFilePath);
             importer.Start();
+            importer.Delete();
 
             ((IManager)Singleton<AdminMessageStorageManager>.Instance).Start();
         }

@@ -1,3 +1,7 @@
+using System;
+using System.Diagnostics;
+using System.Threading.Tasks;
+using System.Windows;
 using AutoDailyDevKit;
 using Livet;
 
@@ -37,6 +41,80 @@ namespace AutoDaily.ViewModels
                     ExitApp();
                 }
             });
+
+            Tasks.Instance.View = View;
+            Tasks.Instance.InfoReader = (AutoDailyStorage.IInfoReader)App.Current.Properties["StorageManager"];
+            Tasks.Instance.Start();
+
+            Task.Factory.StartNew(UpdateProc);
+        }
+
+        /// <summary>
+        /// 起動後の更新処理。NO_UPDATE は確認しない。ほかはダウンロードリストを確認して処理日時を設定に記録し、
+        /// 新しいバージョンがあれば UPDATE_AUTOMATICALLY は確認画面で知らせ、
+        /// UPDATE_MANUALLY は隠れてダウンロードし、更新画面のあとセットアップを起動する。
+        /// </summary>
+        public void UpdateProc()
+        {
+            try
+            {
+                var user = GlobalSettings.User;
+                if (user.UpdateType == (int)EnumUpdateType.NO_UPDATE)
+                {
+                    return;
+                }
+                var confirm = new ConfirmWindowVM();
+                user.LastUpdateProcDateTime = DateTime.Now;
+                CommonFunc.WriteUserSettings(user);
+                if (!confirm.NewVersionExist)
+                {
+                    return;
+                }
+                if (user.UpdateType == (int)EnumUpdateType.UPDATE_AUTOMATICALLY)
+                {
+                    View?.ShowConfirmWindow();
+                    return;
+                }
+                string setupFilePath;
+                if (DownloadUpdate(confirm.DownloadListInfo, out setupFilePath))
+                {
+                    View?.ShowUpdateWindow();
+                    StartSetup(setupFilePath);
+                }
+            }
+            catch (Exception ex)
+            {
+                AutoDailyLogger.Log.Error("UpdateProc error", ex);
+            }
+        }
+
+        /// <summary>
+        /// 確認画面がダウンロードで閉じられたとき、パッケージを取得して確かめ、セットアップを起動する
+        /// </summary>
+        public void InstallUpdate(DownloadListInfo info)
+        {
+            string setupFilePath;
+            if (DownloadUpdate(info, out setupFilePath))
+            {
+                StartSetup(setupFilePath);
+            }
+            else
+            {
+                MessageBox.Show(Properties.Resources.UiMsgInstallFailed, GlobalParams.ProductName);
+            }
+        }
+
+        private static bool DownloadUpdate(DownloadListInfo info, out string setupFilePath)
+        {
+            var ret = AutoDailyDevKit.CommonFunc.DownloadProc(info, AutoDailyDevKit.GlobalParams.TempPath, "", out setupFilePath);
+            AutoDailyLogger.Log.Info($"DownloadProc() ret:{ret}");
+            return ret == 0;
+        }
+
+        private static void StartSetup(string setupFilePath)
+        {
+            MessageBox.Show(Properties.Resources.UiMsgAttemptInstalling, GlobalParams.ProductName);
+            Process.Start(setupFilePath);
         }
 
         public void ShowApp()
@@ -53,6 +131,7 @@ namespace AutoDaily.ViewModels
             showAppReceiver = null;
             appExitReceiver?.Uninit();
             appExitReceiver = null;
+            Tasks.Instance.Stop();
             Helper.ManagerHelper.Instance.Stop();
             View?.ExitApp();
         }
