@@ -1718,25 +1718,21 @@ namespace AutoDailyDevKit
         }
 
         /// <summary>
-        /// func 0 allows USB storage, 1 forbids every device but the hardwareIds whitelist, and 2
-        /// makes it read-only. Other values do nothing. Each mode writes the values that
-        /// CheckIfUsbSettingIsDifferent expects for it.
+        /// func 0 allows USB storage, 1 forbids it, and 2 makes it read-only. Other values do
+        /// nothing.
         /// </summary>
-        public static void SetUsbFunc(int func, RegistryKey rootReg, string[] hardwareIds = null)
+        public static void SetUsbFunc(int func, RegistryKey rootReg)
         {
             switch (func)
             {
                 case 0:
                     ForbitUsbDevice(false, rootReg);
-                    UsbUtility.DisableWhitelistUsbDevice(rootReg);
                     break;
                 case 1:
-                    ForbitUsbDevice(false, rootReg);                //　USBストレージ禁止 (ホワイトリスト以外)
-                    UsbUtility.EnableWhitelistUsbDevice(hardwareIds ?? new string[] { }, rootReg);
+                    ForbitUsbDevice(true, rootReg);                 //　USBストレージ禁止
                     break;
                 case 2:
                     ReadOnlyUsbDevice(rootReg);                     // 書込み禁止
-                    UsbUtility.DisableWhitelistUsbDevice(rootReg);
                     break;
             }
         }

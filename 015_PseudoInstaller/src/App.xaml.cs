@@ -1,3 +1,4 @@
+using AutoDaily;
 using AutoDaily.StorageManager;
 using AutoDailyDevKit;
 using CommandsToAutoDailyServer;
@@ -5,7 +6,6 @@ using Microsoft.Win32;
 using System.ServiceProcess;
 using NorlaDor;
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,24 +19,6 @@ namespace PseudoInstaller
     /// App.xaml の相互作用ロジック
     /// </summary>
     public partial class App : Application
-    {
-        private void Application_Startup(object sender, StartupEventArgs e)
-        {
-            // ログ設定
-            Environment.SetEnvironmentVariable("LogFolder", GlobalParams.LogFolderPath);
-            log4net.Config.XmlConfigurator.Configure();
-
-            // 引数でコマンドを取得する
-            string[] args = Environment.GetCommandLineArgs();
-            Current.Shutdown(new Installer(log4net.LogManager.GetLogger("PseudoInstallerLogger")).Run(args));
-        }
-    }
-
-    /// <summary>
-    /// The work of Application_Startup, apart from App so that it runs without WPF. Run returns
-    /// the exit code.
-    /// </summary>
-    public class Installer
     {
         private readonly int NO_COMMAND = 0;
         private readonly int COMMAND_INSTALLING = 1;
@@ -69,29 +51,27 @@ namespace PseudoInstaller
         private log4net.ILog log;
 
         /// <summary>
-        /// The local accounts whose settings /Resetting resets (WMI, Windows only).
-        /// </summary>
-        public Func<IEnumerable<string>> LocalAccounts = CommonFunc.GetLocalAccounts;
-
-        /// <summary>
         /// アプリケーション(CALVETO.PseudoInstaller.exe)があるフォルダのパス
         /// </summary>
         public string InstancePath => Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
 
-        public Installer(log4net.ILog log)
+        private void Application_Startup(object sender, StartupEventArgs e)
         {
-            this.log = log;
-        }
+            // ログ設定
+            Environment.SetEnvironmentVariable("LogFolder", GlobalParams.LogFolderPath);
+            log4net.Config.XmlConfigurator.Configure();
+            log = log4net.LogManager.GetLogger("PseudoInstallerLogger");
 
-        public int Run(string[] args)
-        {
+            // 引数でコマンドを取得する
+            string[] args = Environment.GetCommandLineArgs();
             // args[0] is the executable path, so the command itself is args[1]; fewer than two
             // entries means no command was given.
             if (args.Length < 2)
             {
                 log.Info($"errorCode:{NO_ARGS}");
                 log.Info($"{PseudoInstaller.Properties.Resources.MsgNoArgs}");
-                return NO_ARGS;
+                Current.Shutdown(NO_ARGS);
+                return;
             }
 
             // 引数からコマンドを読み取る
@@ -129,7 +109,8 @@ namespace PseudoInstaller
             {
                 log.Info($"errorCode:{INVALID_COMMAND}");
                 log.Info($"{PseudoInstaller.Properties.Resources.MsgInvalidCommand}");
-                return INVALID_COMMAND;
+                Current.Shutdown(INVALID_COMMAND);
+                return;
             }
 
             // 日時リセット処理はサーバ認証不要なので先に処理しておく
@@ -145,7 +126,9 @@ namespace PseudoInstaller
                     log.Info($"{errorMessage}");
                 }
 
-                return errorCode;
+                Current.Shutdown(errorCode);
+
+                return;
             }
 
             // サーバー情報を取得
@@ -154,7 +137,8 @@ namespace PseudoInstaller
             {
                 log.Info($"errorCode:{FAILED_TO_READ_SERVER_INFO}");
                 log.Info($"{PseudoInstaller.Properties.Resources.MsgFailedToReadServerInfo}");
-                return FAILED_TO_READ_SERVER_INFO;
+                Current.Shutdown(FAILED_TO_READ_SERVER_INFO);
+                return;
             }
             string serverUrl = string.Format(GlobalParams.CLIENT_CONNECTION_URL,
                 serverInfo.ConnectBySsl ? "https" : "http",
@@ -171,7 +155,8 @@ namespace PseudoInstaller
                 {
                     log.Info($"errorCode:{ALREADY_EXIST_CLIENT_KEY}");
                     log.Info($"{PseudoInstaller.Properties.Resources.MsgAlreadyExistClientKey}");
-                    return ALREADY_EXIST_CLIENT_KEY;
+                    Current.Shutdown(ALREADY_EXIST_CLIENT_KEY);
+                    return;
                 }
 
                 // インストールの場合
@@ -187,7 +172,8 @@ namespace PseudoInstaller
                     // サーバーには通知済みで、デバイス制御はすでに無効になっている
                     log.Info($"errorCode:{NO_AUTHORITY_TO_INSTALL}");
                     log.Info($"{PseudoInstaller.Properties.Resources.MsgNoAuthorityToInstall}");
-                    return NO_AUTHORITY_TO_INSTALL;
+                    Current.Shutdown(NO_AUTHORITY_TO_INSTALL);
+                    return;
                 }
                 else
                 {
@@ -203,7 +189,8 @@ namespace PseudoInstaller
                 // with detail 3 gives 0xFFFB + (3 << 16) = 0x3FFFB. A caller must mask and shift
                 // the same way to split them; the sign of a negative result code is not kept in
                 // the low half.
-                return ((errorCode & 0xFFFF) + ((detailError & 0xFFFF) << 16));
+                Current.Shutdown(((errorCode & 0xFFFF) + ((detailError & 0xFFFF) << 16)));
+                return;
             }
 
             // アンインストールの場合
@@ -216,7 +203,7 @@ namespace PseudoInstaller
                 log.Info($"{message}");
             }
 
-            return error;
+            Current.Shutdown(error);
         }
 
         /// <summary>
@@ -521,7 +508,7 @@ namespace PseudoInstaller
                 string localAppDataPath = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
 
                 // システムに存在するローカルアカウント一覧を取得
-                var accounts = LocalAccounts();
+                var accounts = CommonFunc.GetLocalAccounts();
 
                 // ユーザ設定ファイルのパスからユーザアカウントのAppData\Localを特定する
                 foreach (var account in accounts)

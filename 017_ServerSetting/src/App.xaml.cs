@@ -14,6 +14,22 @@ namespace ServerSetting
 {
     public partial class App : Application
     {
+        internal class ServerInfo : IServerInfo
+        {
+            public string Host { get; set; }
+            public int Port { get; set; }
+            public string AccountId { get; set; }
+            public Boolean Ssl { get; set; }
+            public DateTime DateTime { get; set; }
+        }
+        internal interface IServerInfo
+        {
+            string Host { get; }
+            int Port { get; }
+            string AccountId { get; }
+            Boolean Ssl { get; }
+        }
+        public static string RegPath { get; set; }
         public static bool IgnoreClientKey { get; set; }
 
         /// <summary>
@@ -59,11 +75,37 @@ namespace ServerSetting
                 ServerSettingLogger.Log.Info("CALVETO.ServerSetting終了: 引数不足");
                 return;
             }
-            CommonFunc.RegPath = Environment.GetCommandLineArgs()[1];
+            RegPath = Environment.GetCommandLineArgs()[1];
             // Install mode writes the registry and returns without showing a window.
             if (string.Compare(Environment.GetCommandLineArgs()[2], "true", true) == 0)
             {
-                SilentInstall.Run();
+                // Cookieからサーバアドレスを抽出
+                GetServerAccessInfo serverAccessInfo = new GetServerAccessInfo();
+                serverAccessInfo.SetAccessInfo();
+
+                string host = serverAccessInfo.getIpAddress();
+                int port = serverAccessInfo.getPortNumber();
+                string accountId = serverAccessInfo.getAccountId();
+                // The registry always gets this fixed application name.
+                string appName = "akad";
+                bool connectBySsl = serverAccessInfo.getSslFlg();
+                HttpUtility.ProxySettings httpSettings;
+                // Cookie情報が取得できなければ、ローカルストレージ情報取得
+                if (string.IsNullOrEmpty(host) || (port <= 0 || 65535 < port))
+                {
+                    App.IServerInfo serverInfo;
+                    if (GetLocalStorageInfo(out serverInfo))
+                    {
+                        host = serverInfo.Host;
+                        port = serverInfo.Port;
+                        accountId = serverInfo.AccountId;
+                        connectBySsl = serverInfo.Ssl;
+                    }
+                }
+                httpSettings = new HttpUtility.ProxySettings(false, "", 80, false, "", "");
+                httpSettings = AutoDailyDevKit.CommonFunc.ProxyCheck();
+                // レジストリに取得した値を設定
+                CommonFunc.WriteToReg(host, port.ToString(), accountId, appName, connectBySsl , httpSettings);
                 return;
             }
 
@@ -84,71 +126,6 @@ namespace ServerSetting
             }
             // ログ処理
             ServerSettingLogger.Log.Info("CALVETO.ServerSetting終了");
-        }
-
-        /// <summary>
-        /// アプリケーション開始イベントハンドラ
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void Application_Startup(object sender, StartupEventArgs e)
-        {
-            // Livetの初期化処理
-            Livet.DispatcherHelper.UIDispatcher = this.Dispatcher;
-        }
-    }
-
-    /// <summary>
-    /// Install mode of Main, apart from App so that it runs without WPF: the server found in the
-    /// browser's cookie or DOM storage goes to the registry.
-    /// </summary>
-    public static class SilentInstall
-    {
-        internal class ServerInfo : IServerInfo
-        {
-            public string Host { get; set; }
-            public int Port { get; set; }
-            public string AccountId { get; set; }
-            public Boolean Ssl { get; set; }
-            public DateTime DateTime { get; set; }
-        }
-        internal interface IServerInfo
-        {
-            string Host { get; }
-            int Port { get; }
-            string AccountId { get; }
-            Boolean Ssl { get; }
-        }
-
-        public static void Run()
-        {
-            // Cookieからサーバアドレスを抽出
-            GetServerAccessInfo serverAccessInfo = new GetServerAccessInfo();
-            serverAccessInfo.SetAccessInfo();
-
-            string host = serverAccessInfo.getIpAddress();
-            int port = serverAccessInfo.getPortNumber();
-            string accountId = serverAccessInfo.getAccountId();
-            // The registry always gets this fixed application name.
-            string appName = "akad";
-            bool connectBySsl = serverAccessInfo.getSslFlg();
-            HttpUtility.ProxySettings httpSettings;
-            // Cookie情報が取得できなければ、ローカルストレージ情報取得
-            if (string.IsNullOrEmpty(host) || (port <= 0 || 65535 < port))
-            {
-                IServerInfo serverInfo;
-                if (GetLocalStorageInfo(out serverInfo))
-                {
-                    host = serverInfo.Host;
-                    port = serverInfo.Port;
-                    accountId = serverInfo.AccountId;
-                    connectBySsl = serverInfo.Ssl;
-                }
-            }
-            httpSettings = new HttpUtility.ProxySettings(false, "", 80, false, "", "");
-            httpSettings = AutoDailyDevKit.CommonFunc.ProxyCheck();
-            // レジストリに取得した値を設定
-            CommonFunc.WriteToReg(host, port.ToString(), accountId, appName, connectBySsl , httpSettings);
         }
 
         /// <summary>
@@ -288,6 +265,17 @@ namespace ServerSetting
             }
 
             return extracted;
+        }
+
+        /// <summary>
+        /// アプリケーション開始イベントハンドラ
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            // Livetの初期化処理
+            Livet.DispatcherHelper.UIDispatcher = this.Dispatcher;
         }
     }
 }

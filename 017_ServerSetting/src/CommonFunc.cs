@@ -9,11 +9,6 @@ namespace ServerSetting
     /// </summary>
     public static class CommonFunc
     {
-        /// <summary>
-        /// 書き込み先 (HKLM 以下、コマンドライン引数 [1])
-        /// </summary>
-        public static string RegPath { get; set; }
-
         #region レジストリに設定を書き込む
         /// <summary>
         /// レジストリに設定を書き込む
@@ -28,7 +23,7 @@ namespace ServerSetting
             {
                 try
                 {
-                    using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(RegPath))
+                    using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(App.RegPath))
                     {
                         regKey.SetValue("host", host);
                         // Port and flags are stored as DWORD numbers, with booleans written as 1

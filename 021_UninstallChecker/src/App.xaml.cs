@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 
 namespace UninstallChecker
@@ -13,29 +12,6 @@ namespace UninstallChecker
             // Keeps the app alive when the dialog closes, so Shutdown below alone sets the exit
             // code.
             this.ShutdownMode = ShutdownMode.OnExplicitShutdown;
-
-            // Closing the dialog without OK gives null, so no key is compared.
-            Shutdown(UninstallDecision.Decide(() =>
-            {
-                MainWindow window = new MainWindow();
-                return window.ShowDialog() == true ? window.LicenseKey : null;
-            }));
-        }
-
-        private bool CheckLicense(string licenseCode)
-        {
-            return true;
-        }
-    }
-
-    /// <summary>
-    /// The decision of Application_Startup, apart from App so that it runs without WPF.
-    /// askKey shows the key window and returns the key entered, or null.
-    /// </summary>
-    public static class UninstallDecision
-    {
-        public static int Decide(Func<string> askKey)
-        {
             int exitCode = 0;
 
             adjson.PolicyInfo policy;
@@ -52,10 +28,11 @@ namespace UninstallChecker
 
             if (isCheckOn == true)
             {
-                string key = askKey();
+                MainWindow window = new MainWindow();
 
-                // The key match ignores case.
-                if (key != null && string.Compare(key, licenseCode, true) == 0)
+                // Closing the dialog without OK gives null, so exit code stays 0; the key match
+                // ignores case.
+                if (window.ShowDialog() == true && string.Compare(window.LicenseKey, licenseCode, true) == 0)
                 {
                     exitCode = 1;
                 }
@@ -65,7 +42,12 @@ namespace UninstallChecker
                 exitCode = 1;
             }
 
-            return exitCode;
+            Shutdown(exitCode);
+        }
+
+        private bool CheckLicense(string licenseCode)
+        {
+            return true;
         }
     }
 }

@@ -96,17 +96,19 @@ namespace Gardalix.AdminSettings.ViewModels
             // SerialCode starts as an empty string, so Trim here is safe unless a binding sets it
             // to null.
             if (string.IsNullOrEmpty(SerialCode.Trim())) {
-                Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = Resources.UiMsgWriteSerialToAdd, Caption = Resources.UiTextAdminSettings, Image = ConfirmationImage.Warning });
+                Util.Alert(Resources.UiMsgWriteSerialToAdd);
                 return;
             }
             // Typing a value that differs from the picked drive entry needs explicit confirmation
             // before it is saved.
-            if (SerialCode != SelectedDeviceEntry && Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = Resources.UiMsgWhiteListProceed, Caption = Resources.UiTextAdminSettings, Button = ConfirmationButton.YesNo, Image = ConfirmationImage.Question }).Response != true) {
+            if (SerialCode != SelectedDeviceEntry && !Util.Confirm(Resources.UiMsgWhiteListProceed)) {
                 return;
             }
 
             // This list is never filled here, so the loop below adds no granted users.
             var alertMsgList = new List<CheckedListItem>();
+
+            var userName = Util.GetUserName();
 
             FltWhiteListInfo item = this.EditObject;
             if (this.EditObject == null) {

@@ -322,7 +322,7 @@ namespace Gardalix.AdminSettings.ViewModels
             {
                 if (string.Compare(this.AdminPasswordSettings.Password, vm.Password) != 0)
                 {
-                    Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = Resources.UiMsgPasswordIsWrong, Caption = AutoDailyDevKit.GlobalParams.ProductName });
+                    MessageBox.Show(Resources.UiMsgPasswordIsWrong, AutoDailyDevKit.GlobalParams.ProductName);
                     AdminSettingsLogger.Log.Info("パスワード入力エラー");
                     Messenger.Raise(new WindowActionMessage(WindowAction.Close, "Close"));
                 }
@@ -501,7 +501,7 @@ namespace Gardalix.AdminSettings.ViewModels
 
         public void OnRemove()
         {
-            if ((-1 != RegisteredDeviceListSelIndex) && Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = Resources.UiMsgConfirmRemoveWhiteList, Caption = Resources.UiTextAdminSettings, Button = ConfirmationButton.YesNo, Image = ConfirmationImage.Question }).Response == true)
+            if ((-1 != RegisteredDeviceListSelIndex) && Util.Confirm(Resources.UiMsgConfirmRemoveWhiteList))
             {
                 RegisteredDeviceList.RemoveAt(RegisteredDeviceListSelIndex);
                 return;
@@ -523,7 +523,7 @@ namespace Gardalix.AdminSettings.ViewModels
             if (userSettings == null)
             {
                 AdminSettingsLogger.Log.Info("userSettings is null");
-                Messenger.Raise(new ConfirmationMessage { MessageKey = "Confirm", Text = string.Format(Resources.UiMsgNotExistSettings, Environment.NewLine, AutoDailyDevKit.GlobalParams.ProductName), Caption = AutoDailyDevKit.GlobalParams.ProductName });
+                MessageBox.Show(string.Format(Resources.UiMsgNotExistSettings, Environment.NewLine, AutoDailyDevKit.GlobalParams.ProductName) , AutoDailyDevKit.GlobalParams.ProductName);
                 return;
             }
 
