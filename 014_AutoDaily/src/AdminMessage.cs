@@ -96,6 +96,7 @@ namespace AutoDaily
 				{
 					var retVal = CommandsToAutoDailyServer.Commands.UpdateMsgFlag(CommonFunc.GetClientConnectionUrl(), CommonFunc.AccountId, CommonFunc.GetClientKey(), msgId);
 					AutoDailyLogger.Log.Info(string.Format("UpdateMsgFlag() ret:{0}", retVal));
+					CommonFunc.SetPeriodExpired(retVal);
 
 					// Local state changes only when the server returns 0; any other result leaves
 					// the message unconfirmed and is only logged.

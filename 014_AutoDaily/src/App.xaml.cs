@@ -1592,6 +1592,7 @@ namespace AutoDaily
                     cnt++;
                     Thread.Sleep(500);
                 }
+                CommonFunc.SetPeriodExpired(ret);
                 // On success the whole stored list is removed. On failure only the current entry
                 // is added, because the older ones are still stored.
                 if (ret == 0)

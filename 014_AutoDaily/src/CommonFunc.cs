@@ -134,7 +134,40 @@ namespace AutoDaily
                 userSettings = UserSettings.GetDefault(policyInfo);
                 WriteUserSettings(userSettings);
             }
+            // スタンドアロン版: 管理者設定 (009 が書く) があれば [IgnoreImporting] 以外の項目を取り込んで保存する
+            var adminSettings = GlobalSettings.CooperateWithServer ? null : AutoDailyDevKit.CommonFunc.DeserializeByPassword(new UserSettings(), AutoDailyDevKit.GlobalParams.AdminUserSettingsFilePath);
+            if (adminSettings != null)
+            {
+                foreach (var property in typeof(UserSettings).GetProperties())
+                {
+                    if (!Attribute.IsDefined(property, typeof(IgnoreImportingAttribute)))
+                    {
+                        property.SetValue(userSettings, property.GetValue(adminSettings, null), null);
+                    }
+                }
+                WriteUserSettings(userSettings);
+            }
             return userSettings;
+        }
+
+        /// <summary>
+        /// サーバの応答が 7 (体験版期限切れ) / 8 (ライセンス期限切れ) ならユーザ設定に立てて保存する
+        /// </summary>
+        public static void SetPeriodExpired(int ret)
+        {
+            if (ret == 7)
+            {
+                GlobalSettings.User.DemoPeriodExpired = true;
+            }
+            else if (ret == 8)
+            {
+                GlobalSettings.User.LicensePeriodExpired = true;
+            }
+            else
+            {
+                return;
+            }
+            WriteUserSettings(GlobalSettings.User);
         }
 
         public static void WriteUserSettings(UserSettings userSettings)

@@ -15,6 +15,7 @@
 // 2 invalid auth key; 3 invalid account (not configured); 4 client info (clientKey not registered
 // for the account); 5 policy (policy file unreadable); 7 demo expired (updatingPort, demo account);
 // 8 licence expired (updatingPort, other accounts). 6 (licence count) is never given: no count is kept.
+// An account in EndedAccounts (its demo or licence has ended) gets the 7 or 8 for every command.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,6 +51,11 @@ namespace ManagementServer
         /// Registered clients by client key. Lock it to read while the server runs.
         /// </summary>
         public readonly Dictionary<string, Client> Clients = new Dictionary<string, Client>();
+
+        /// <summary>
+        /// Accounts whose demo (a demo account) or licence has ended. Lock Clients to change it while the server runs.
+        /// </summary>
+        public readonly HashSet<string> EndedAccounts = new HashSet<string>();
 
         public Server(int port, IEnumerable<string> accounts, IEnumerable<string> demoAccounts, string policyFile)
         {
@@ -112,6 +118,9 @@ namespace ManagementServer
                 return Result(3, "invalid account");
             if (Field(form, "authKey") != CommonFunc.GetAuthKey(dateTime, accountId))
                 return Result(2, "invalid auth key");
+            // The stand-in grants no licence: the re-check never lets a client leave its expired state.
+            if (command == "updatingPort" || EndedAccounts.Contains(accountId))
+                return demoAccounts.Contains(accountId) ? Result(7, "demo period expired") : Result(8, "licence period expired");
 
             if (command == "installing")
             {
@@ -131,10 +140,6 @@ namespace ManagementServer
                 answer["policy"] = policy;
                 return answer;
             }
-            // The stand-in grants no licence: the re-check never lets a client leave its expired state.
-            if (command == "updatingPort")
-                return demoAccounts.Contains(accountId) ? Result(7, "demo period expired") : Result(8, "licence period expired");
-
             Client client;
             if (!Clients.TryGetValue(Field(form, "clientKey"), out client) || client.AccountId != accountId)
                 return Result(4, "client not registered");

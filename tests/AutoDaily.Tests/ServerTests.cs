@@ -65,6 +65,21 @@ namespace AutoDaily.Tests
         }
 
         /// <summary>
+        /// Once the account's licence has ended, a command's answer 8 is kept in the stored settings, where App's
+        /// start-up looks for it.
+        /// </summary>
+        [Fact]
+        public void ALicenceExpiredAnswerIsKeptInTheStoredSettings()
+        {
+            lock (server.Clients) server.EndedAccounts.Add("acc1");
+            var message = AdminMessage.Create(43, DateTime.Now, "点検", "本文", false, new DateTime(0), "", "", "admin@example.com");
+            message.ConfirmMessage.Execute(message);
+            string path;
+            WaitUntil(() => TalviRia.CommonFunc.ReadUserSettings(out path)?.LicensePeriodExpired == true);
+            Assert.False(message.MessageConfirmed);
+        }
+
+        /// <summary>
         /// App sends the Wi-Fi it reads with netsh (Windows only) together with the records a failed send left in
         /// the store, and empties the store when the send succeeds.
         /// </summary>

@@ -48,5 +48,34 @@ namespace AutoDaily.Tests
             Assert.Equal(new[] { "社外秘" }, saved.KeywordExclusionList);
             Assert.Contains("\"ExceptKeyWordList\":[\"社外秘\"]", File.ReadAllText(GlobalParams.PrintCtrlDatPath));
         }
+
+        /// <summary>
+        /// 009's Apply writes the administrator's settings with SerializeByPassword; the stand-alone client takes
+        /// them in when it reads its settings and saves them, keeping its own [IgnoreImporting] values.
+        /// </summary>
+        [Fact]
+        public void AdministratorSettingsAreTakenInAndSavedExceptTheIgnoredOnes()
+        {
+            var admin = UserSettings.GetDefault(GlobalSettings.PolicyInfo);
+            admin.MaxMonochromePrintNum = "30";
+            admin.ForceWatermarkText = "社外秘";
+            admin.MonochromePrintNum = 99;
+            GlobalSettings.User.MonochromePrintNum = 5;
+            CommonFunc.WriteUserSettings(GlobalSettings.User);
+            Assert.True(AutoDailyDevKit.CommonFunc.SerializeByPassword(admin, AutoDailyDevKit.GlobalParams.AdminUserSettingsFilePath));
+            try
+            {
+                CommonFunc.ReadUserSettings(GlobalSettings.PolicyInfo);
+                string path;
+                var saved = TalviRia.CommonFunc.ReadUserSettings(out path);
+                Assert.Equal("30", saved.MaxMonochromePrintNum);
+                Assert.Equal("社外秘", saved.ForceWatermarkText);
+                Assert.Equal(5, saved.MonochromePrintNum);
+            }
+            finally
+            {
+                File.Delete(AutoDailyDevKit.GlobalParams.AdminUserSettingsFilePath);
+            }
+        }
     }
 }
