@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using AutoDailyDevKit;
 using ManagementServer;
@@ -114,7 +115,8 @@ namespace CommandsToAutoDailyServer.Tests
             server.Dispose();
             string key, response, error;
             var watch = Stopwatch.StartNew();
-            Assert.Equal(Commands.NO_ANSWER, Commands.Installing(Url, "acc1", false, null, out key, out response, out error));
+            // 017 shows -5 as "no response".
+            Assert.Equal(-5, Commands.Installing(Url, "acc1", false, null, out key, out response, out error));
             Assert.NotEmpty(error);
             Assert.Equal(Commands.NO_ANSWER, Commands.Uninstalling(Url, "acc1", "k", false, null, out error));
             Assert.Equal(Commands.NO_ANSWER, Commands.UpdatingPort(Url, "acc1", "k", false, DateTime.Now, () => false, out error));
@@ -134,6 +136,27 @@ namespace CommandsToAutoDailyServer.Tests
             finally
             {
                 silent.Stop();
+            }
+        }
+
+        [Fact]
+        public void AnAnswerThatIsNotJsonCannotBeRead()
+        {
+            server.Dispose();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+                listener.Start();
+                listener.BeginGetContext(result =>
+                {
+                    var response = listener.EndGetContext(result).Response;
+                    var body = Encoding.UTF8.GetBytes("<html>Service Unavailable</html>");
+                    response.OutputStream.Write(body, 0, body.Length);
+                    response.Close();
+                }, null);
+                string error;
+                // 017 shows -6 as "answer could not be read".
+                Assert.Equal(-6, Commands.Uninstalling(Url, "acc1", "k", false, null, out error));
             }
         }
     }
