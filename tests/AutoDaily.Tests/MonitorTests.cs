@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ADMonitorImporter;
 using AutoDaily.Helper;
+using AutoDaily.ViewModels;
+using Livet.Messaging;
 using TalviRia;
 using TalviRia.StorageManager;
 using Xunit;
@@ -31,6 +33,9 @@ namespace AutoDaily.Tests
                 MonitorImporter.Instance.LogReadByPeriod(new DateTime(0), new DateTime(0), 10000, (PrintOperationInfoEx info) => { all.Add(info); return false; });
                 Assert.Single(all);
                 Assert.Equal("a.txt", MonitorImporter.Instance.GetStorageLogList<UsbOperationInfo>(today, 10000, today.AddDays(1)).Single().CopyToFileName);
+
+                new UsbHistoryVM().DeleteAllLog(new ConfirmationMessage { Response = true });
+                Assert.Empty(MonitorImporter.Instance.GetStorageLogList<UsbOperationInfo>(today, 10000, today.AddDays(1)));
             }
             finally
             {

@@ -145,6 +145,9 @@ namespace AutoDaily.ViewModels
                     ItemInfos.Clear();
                     try
                     {
+                        // The store's rows go with its file, as in the print history, before the
+                        // legacy folder, which is usually already gone after the store's import.
+                        File.Delete(Path.Combine(GlobalParams.SettingFolderPath, "UsbOperationLog.sqlite"));
                         // Recursive deletion removes the whole USB operation folder with
                         // everything below it.
                         Directory.Delete(GlobalParams.UsbOperationFolderPath, true);
