@@ -931,11 +931,6 @@ namespace MailSend
             if (cc.Count != 0)
                 mailData += "Cc: " + getListItemStr(cc) + "\r\n";
 
-            // The Bcc header is written into the message itself, so every recipient can see the
-            // Bcc list.
-            if (bcc.Count != 0)
-                mailData += "Bcc: " + getListItemStr(bcc) + "\r\n";
-
             //SUBJECT
             mailData += "Subject: " + encBase64_2(subject, CHARSET) + "\r\n";
 
@@ -983,9 +978,9 @@ namespace MailSend
 
         /// <summary>
         /// Turns every line ending into CRLF, with the two-step replace keeping existing CRLFs from
-        /// doubling. It then dot-stuffs lines that are exactly ".". Lines that start with a dot and
-        /// hold more text are not stuffed. On any error the status becomes ERR, but the message is
-        /// still terminated and sent.
+        /// doubling. It then dot-stuffs every line that starts with ".", as the server removes that
+        /// first dot. On any error the status becomes ERR, but the message is still terminated and
+        /// sent.
         /// </summary>
         private static void setContent()
         {
@@ -997,9 +992,9 @@ namespace MailSend
                 htmlBody = htmlBody.Replace("\r\n", "\n");
                 htmlBody = htmlBody.Replace("\n", "\r\n");
 
-                //\r\n.\r\n を \r\n..\r\nに置換してデータ終端と誤認されるのを防ぐ
-                plainBody = plainBody.Replace("\r\n.\r\n", "\r\n..\r\n");
-                htmlBody = htmlBody.Replace("\r\n.\r\n", "\r\n..\r\n");
+                //行頭の . を .. に置換してデータ終端と誤認されるのを防ぐ (サーバーは行頭の . を1つ取り除く)
+                plainBody = Regex.Replace(plainBody, @"^\.", "..", RegexOptions.Multiline);
+                htmlBody = Regex.Replace(htmlBody, @"^\.", "..", RegexOptions.Multiline);
 
                 mailData = mailData.Replace(changePlain, plainBody + "\r\n\r\n");
                 mailData = mailData.Replace(changeHtml, htmlBody + "\r\n\r\n");
@@ -1110,9 +1105,8 @@ namespace MailSend
 
         /// <summary>
         /// True once any line is a final SMTP reply line (three digits then a space), or is a bare
-        /// "334" with no text after it, as some servers send during AUTH. POP replies that start
-        /// with "+OK" have no three-digit code, so they rely on a POP reply line that happens to
-        /// match.
+        /// "334" with no text after it, as some servers send during AUTH, or is a POP reply line
+        /// ("+OK" or "-ERR").
         /// </summary>
         private static bool LastLineExist(string str)
         {
@@ -1122,7 +1116,7 @@ namespace MailSend
                 while (sr.Peek() > -1)
                 {
                     string strLine = sr.ReadLine();
-                    if (Regex.IsMatch(strLine, @"^[0-9]{3} .*$", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                    if (Regex.IsMatch(strLine, @"^([0-9]{3} |\+OK|-ERR).*$", RegexOptions.IgnoreCase | RegexOptions.Singleline))
                     {
                         ret = true;
                         break;

@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using Google.Apis.Util.Store;
 using MimeKit;
 using Xunit;
@@ -55,7 +58,7 @@ namespace MailSend.Tests
 
         private int Send(int type, string file, SmtpInfo info)
         {
-            return MailSend.send(type, "<p>本文</p>", "本文", file, info, s => log.Append(s));
+            return MailSend.send(type, "<p>本文</p>", "本文\n.NET", file, info, s => log.Append(s));
         }
 
         [Fact]
@@ -68,8 +71,10 @@ namespace MailSend.Tests
                 Assert.Equal("to@example.com cc@example.com bcc@example.com", mail.Headers["X-Rcpt-To"]);
                 Assert.Equal("sender@example.com", mail.From.Mailboxes.Single().Address);
                 Assert.Equal("cc@example.com", mail.Cc.Mailboxes.Single().Address);
+                Assert.Empty(mail.Bcc);
                 Assert.Equal("日報", mail.Subject);
                 Assert.Contains("本文", mail.TextBody);
+                Assert.Contains("\n.NET", mail.TextBody);
                 Assert.Contains("<p>本文</p>", mail.HtmlBody);
                 var csv = (MimePart)mail.Attachments.Single();
                 Assert.Equal("USB_OperationLog.csv", csv.FileName);
@@ -168,6 +173,39 @@ namespace MailSend.Tests
                 Assert.Single(server.Messages());
                 Assert.Contains(smtps ? Properties.Resources.LogMessage_UseSsl : Properties.Resources.LogMessage_UseTls, log.ToString());
             }
+        }
+
+        [Fact]
+        public void PopBeforeSmtpLogsInToPopThenSends()
+        {
+            var pop = new TcpListener(IPAddress.Loopback, 0);
+            pop.Start();
+            var commands = new List<string>();
+            var popServer = Task.Run(() =>
+            {
+                using (var client = pop.AcceptTcpClient())
+                using (var reader = new StreamReader(client.GetStream()))
+                using (var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
+                {
+                    writer.WriteLine("+OK POP3 ready");
+                    for (string line; (line = reader.ReadLine()) != null; writer.WriteLine("+OK"))
+                        commands.Add(line);
+                }
+            });
+            using (var server = new SmtpServer())
+            {
+                var info = Info(server.Port);
+                info.usePbs = true;
+                info.popHost = "127.0.0.1";
+                info.popPort = ((IPEndPoint)pop.LocalEndpoint).Port;
+                info.smtpUserId = "user";
+                info.smtpPwd = "secret";
+                Assert.Equal(PASS, Send(0, "", info));
+                Assert.True(popServer.Wait(5000));
+                Assert.Equal(new[] { "USER user", "PASS secret", "QUIT" }, commands);
+                Assert.Single(server.Messages());
+            }
+            pop.Stop();
         }
 
         [Fact]
