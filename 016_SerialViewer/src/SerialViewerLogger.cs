@@ -13,6 +13,15 @@ namespace SerialViewer
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);
 
         /// <summary>
+        /// ログフォルダ (App.config の ${LogFolder}) を設定して log4net を構成する
+        /// </summary>
+        static SerialViewerLogger()
+        {
+            System.Environment.SetEnvironmentVariable("LogFolder", AutoDailyDevKit.GlobalParams.LogFolderPath);
+            log4net.Config.XmlConfigurator.Configure();
+        }
+
+        /// <summary>
         /// ロガーへアクセスするプロパティ
         /// </summary>
         public static log4net.ILog Log

@@ -14,6 +14,15 @@ namespace ServerSetting
         /// </summary>
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(
             System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);
+
+        /// <summary>
+        /// ログフォルダ (App.config の ${LogFolder}) を設定して log4net を構成する
+        /// </summary>
+        static ServerSettingLogger()
+        {
+            System.Environment.SetEnvironmentVariable("LogFolder", AutoDailyDevKit.GlobalParams.LogFolderPath);
+            log4net.Config.XmlConfigurator.Configure();
+        }
         #endregion
 
         #region プロパティ
