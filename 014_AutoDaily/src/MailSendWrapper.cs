@@ -109,39 +109,68 @@ namespace AutoDaily
                 return false;
             }
 
-            var tables = new List<Tuple<string, string[], IEnumerable<string[]>>>
-            {
-                Tuple.Create(Properties.Resources.UiTextPcName, new[] { Properties.Resources.UiTextPcName, Properties.Resources.UiTextUserName, "OS", "RAM", "IP", "MAC" },
-                    (IEnumerable<string[]>)new[] { new[] { header.pcName, header.userName, header.OS, header.RAM, header.IP, header.MAC } }),
-                Tuple.Create(Properties.Resources.UiTextWorkingReports, new[] { Properties.Resources.UiTextDate, "開始", "終了", "操作時間" },
-                    days.Where(d => d.SumOfManipulationTime > 0).Select(d => new[] { Date(d.StartTime), d.StartTime.ToString("HH:mm", CultureInfo.InvariantCulture), d.EndTime.ToString("HH:mm", CultureInfo.InvariantCulture), Minutes(d.SumOfManipulationTime) })),
-                Tuple.Create(Properties.Resources.UiTextAppName, new[] { Properties.Resources.UiTextAppName, "操作時間" },
-                    windows.OrderByDescending(w => w.SumOfManipulationTime).Select(w => new[] { w.WindowTitle, Minutes(w.SumOfManipulationTime) })),
-                Tuple.Create(Properties.Resources.UiTextPrintHistory, new[] { Properties.Resources.UiTextPrintTime, Properties.Resources.UiTextDocumentName, Properties.Resources.UiTextPageNum,
-                    Properties.Resources.UiTextPrinterName, Properties.Resources.UiTextColor, Properties.Resources.UiTextPrintSide, Properties.Resources.UiTextWatermark },
-                    printerLog.PrinterLogList.Select(p => new[] { p.OperationDateTime.ToString(GlobalParams.DATE_TIME_FORMAT, CultureInfo.InvariantCulture), p.Title, p.PageNum.ToString(), p.PrinterName,
-                        p.Color ? HtmlResources.HTML_PrintColor_Color : HtmlResources.HTML_PrintColor_Mono, p.Duplex ? HtmlResources.HTML_Duplex_Both : HtmlResources.HTML_Duplex_One,
-                        p.DoWatermarkPrint ? HtmlResources.HTML_Watermark_Exist : HtmlResources.HTML_Watermark_Nothing })),
-            };
-
             var h = new StringBuilder($"<html lang=\"{HtmlResources.Language}\"><head><meta charset=\"utf-8\"><title>{E(info.Subject)}</title></head><body><h1>{E(info.Subject)}</h1>\r\n");
             var t = new StringBuilder(info.Subject + "\r\n");
-            foreach (var table in tables)
+            AppendTable(h, t, Properties.Resources.UiTextPcName, new[] { Properties.Resources.UiTextPcName, Properties.Resources.UiTextUserName, "OS", "RAM", "IP", "MAC" });
+            AppendRow(h, t, "td", new[] { header.pcName, header.userName, header.OS, header.RAM, header.IP, header.MAC });
+            h.Append("</table>\r\n");
+
+            AppendTable(h, t, Properties.Resources.UiTextWorkingReports, new[] { Properties.Resources.UiTextDate, Properties.Resources.UiTextStartTime,
+                Properties.Resources.UiTextEndTime, Properties.Resources.UiTextManipulationTime });
+            foreach (var day in days)
             {
-                h.Append($"<h2>{E(table.Item1)}</h2><table border=\"1\"><tr>{string.Concat(table.Item2.Select(c => $"<th>{E(c)}</th>"))}</tr>\r\n");
-                t.Append($"\r\n[{table.Item1}]\r\n{string.Join("\t", table.Item2)}\r\n");
-                foreach (var row in table.Item3)
+                if (day.SumOfManipulationTime > 0)
                 {
-                    h.Append($"<tr>{string.Concat(row.Select(c => $"<td>{E(c)}</td>"))}</tr>\r\n");
-                    t.Append(string.Join("\t", row) + "\r\n");
+                    AppendRow(h, t, "td", new[] { Date(day.StartTime), day.StartTime.ToString("HH:mm", CultureInfo.InvariantCulture),
+                        day.EndTime.ToString("HH:mm", CultureInfo.InvariantCulture), Minutes(day.SumOfManipulationTime) });
                 }
-                h.Append("</table>\r\n");
             }
+            h.Append("</table>\r\n");
+
+            AppendTable(h, t, Properties.Resources.UiTextAppName, new[] { Properties.Resources.UiTextAppName, Properties.Resources.UiTextManipulationTime });
+            foreach (var window in windows.OrderByDescending(w => w.SumOfManipulationTime))
+            {
+                AppendRow(h, t, "td", new[] { window.WindowTitle, Minutes(window.SumOfManipulationTime) });
+            }
+            h.Append("</table>\r\n");
+
+            AppendTable(h, t, Properties.Resources.UiTextPrintHistory, new[] { Properties.Resources.UiTextPrintTime, Properties.Resources.UiTextDocumentName,
+                Properties.Resources.UiTextPageNum, Properties.Resources.UiTextPrinterName, Properties.Resources.UiTextColor, Properties.Resources.UiTextPrintSide,
+                Properties.Resources.UiTextWatermark });
+            foreach (var p in printerLog.PrinterLogList)
+            {
+                AppendRow(h, t, "td", new[] { p.OperationDateTime.ToString(GlobalParams.DATE_TIME_FORMAT, CultureInfo.InvariantCulture), p.Title, p.PageNum.ToString(), p.PrinterName,
+                    p.Color ? HtmlResources.HTML_PrintColor_Color : HtmlResources.HTML_PrintColor_Mono, p.Duplex ? HtmlResources.HTML_Duplex_Both : HtmlResources.HTML_Duplex_One,
+                    p.DoWatermarkPrint ? HtmlResources.HTML_Watermark_Exist : HtmlResources.HTML_Watermark_Nothing });
+            }
+            h.Append("</table>\r\n");
+
             h.Append($"<h2>{E(Properties.Resources.UiTextComment)}</h2><p>{E(info.Comment)}</p></body></html>");
             t.Append($"\r\n[{Properties.Resources.UiTextComment}]\r\n{info.Comment}\r\n");
             html = h.ToString();
             plain = t.ToString();
             return true;
+        }
+
+        /// <summary>
+        /// 表の見出しと列名の行を書く (HTML の表は呼び出し側が閉じる)
+        /// </summary>
+        private static void AppendTable(StringBuilder h, StringBuilder t, string title, string[] columns)
+        {
+            h.Append($"<h2>{E(title)}</h2><table border=\"1\">");
+            t.Append($"\r\n[{title}]\r\n");
+            AppendRow(h, t, "th", columns);
+        }
+
+        private static void AppendRow(StringBuilder h, StringBuilder t, string tag, string[] cells)
+        {
+            h.Append("<tr>");
+            foreach (var cell in cells)
+            {
+                h.Append($"<{tag}>{E(cell)}</{tag}>");
+            }
+            h.Append("</tr>\r\n");
+            t.Append(string.Join("\t", cells) + "\r\n");
         }
 
         private static string E(string text)

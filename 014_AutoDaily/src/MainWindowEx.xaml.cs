@@ -25,8 +25,8 @@ namespace AutoDaily
             ((MainWindowVM)DataContext).View = this;
 
             var menu = new Forms.ContextMenuStrip();
-            menu.Items.Add("表示", null, (sender, e) => ShowApp());
-            menu.Items.Add("終了", null, (sender, e) => ((MainWindowVM)DataContext).ExitApp());
+            menu.Items.Add(Properties.Resources.UiTextShow, null, (sender, e) => ShowApp());
+            menu.Items.Add(Properties.Resources.UiTextExit, null, (sender, e) => ((MainWindowVM)DataContext).ExitApp());
             using (var stream = Application.GetResourceStream(new Uri("pack://application:,,,/Images/TrayIcon_16x16.png")).Stream)
             using (var bitmap = new System.Drawing.Bitmap(stream))
             {

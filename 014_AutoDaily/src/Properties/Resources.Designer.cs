@@ -575,6 +575,12 @@ namespace AutoDaily.Properties {
             }
         }
         
+        public static string UiTextEndTime {
+            get {
+                return ResourceManager.GetString("UiTextEndTime", resourceCulture);
+            }
+        }
+        
         public static string UiTextErrData {
             get {
                 return ResourceManager.GetString("UiTextErrData", resourceCulture);
@@ -650,6 +656,12 @@ namespace AutoDaily.Properties {
         public static string UiTextExistAttachedFile {
             get {
                 return ResourceManager.GetString("UiTextExistAttachedFile", resourceCulture);
+            }
+        }
+        
+        public static string UiTextExit {
+            get {
+                return ResourceManager.GetString("UiTextExit", resourceCulture);
             }
         }
         
@@ -872,6 +884,12 @@ namespace AutoDaily.Properties {
         public static string UiTextMailSubmitted {
             get {
                 return ResourceManager.GetString("UiTextMailSubmitted", resourceCulture);
+            }
+        }
+        
+        public static string UiTextManipulationTime {
+            get {
+                return ResourceManager.GetString("UiTextManipulationTime", resourceCulture);
             }
         }
         
@@ -1157,6 +1175,12 @@ namespace AutoDaily.Properties {
             }
         }
         
+        public static string UiTextShow {
+            get {
+                return ResourceManager.GetString("UiTextShow", resourceCulture);
+            }
+        }
+        
         public static string UiTextShowServerSettings {
             get {
                 return ResourceManager.GetString("UiTextShowServerSettings", resourceCulture);
@@ -1196,6 +1220,12 @@ namespace AutoDaily.Properties {
         public static string UiTextStandAloneVer {
             get {
                 return ResourceManager.GetString("UiTextStandAloneVer", resourceCulture);
+            }
+        }
+        
+        public static string UiTextStartTime {
+            get {
+                return ResourceManager.GetString("UiTextStartTime", resourceCulture);
             }
         }
         
