@@ -10,24 +10,54 @@ namespace TalviRia
     {
         public static readonly object UserSettingsLockObj = new object();
 
-        public static string InstancePath => AutoDailyDevKit.GlobalParams.InstancePath;
-        public static string TempPath => AutoDailyDevKit.GlobalParams.TempPath;
+        public static string InstancePath
+        {
+            get { return AutoDailyDevKit.GlobalParams.InstancePath; }
+        }
 
-        public static string DATE_TIME_SQLITE_FORMAT => AutoDailyDevKit.GlobalParams.DATE_TIME_SQLITE_FORMAT;
-        public static string YEAR_MONTH_DAY_SQLITE_FORMAT => AutoDailyDevKit.GlobalParams.YEAR_MONTH_DAY_SQLITE_FORMAT;
+        public static string TempPath
+        {
+            get { return AutoDailyDevKit.GlobalParams.TempPath; }
+        }
+
+        public static string DATE_TIME_SQLITE_FORMAT
+        {
+            get { return AutoDailyDevKit.GlobalParams.DATE_TIME_SQLITE_FORMAT; }
+        }
+
+        public static string YEAR_MONTH_DAY_SQLITE_FORMAT
+        {
+            get { return AutoDailyDevKit.GlobalParams.YEAR_MONTH_DAY_SQLITE_FORMAT; }
+        }
+
         /// <summary>
         /// USB ログ (.dat) のファイル名の日付
         /// </summary>
         public static readonly string YEAR_MONTH_DAY_FORMAT2 = "yyyyMMdd";
 
         #region SQLite 対応前のログ
-        public static string FileOperationLogFilePath => AutoDailyDevKit.GlobalParams.SettingFolderPath + "fileOperationLog.csv";
-        public static string PowerOnOffLogFilePath => AutoDailyDevKit.GlobalParams.SettingFolderPath + "powerOnOffLog.csv";
-        public static string RunningStateLogFilePath => AutoDailyDevKit.GlobalParams.SettingFolderPath + "runningStateLog.csv";
+        public static string FileOperationLogFilePath
+        {
+            get { return AutoDailyDevKit.GlobalParams.SettingFolderPath + "fileOperationLog.csv"; }
+        }
+
+        public static string PowerOnOffLogFilePath
+        {
+            get { return AutoDailyDevKit.GlobalParams.SettingFolderPath + "powerOnOffLog.csv"; }
+        }
+
+        public static string RunningStateLogFilePath
+        {
+            get { return AutoDailyDevKit.GlobalParams.SettingFolderPath + "runningStateLog.csv"; }
+        }
+
         /// <summary>
         /// yyyyMMdd.dat を置くフォルダ
         /// </summary>
-        public static string UsbOperationFolderPath => AutoDailyDevKit.GlobalParams.SettingFolderPath + @"usbOperationLog\";
+        public static string UsbOperationFolderPath
+        {
+            get { return AutoDailyDevKit.GlobalParams.SettingFolderPath + @"usbOperationLog\"; }
+        }
         #endregion
 
         public static readonly string DO_DRAG_AND_DROP_MAILSLOT_NAME = @"\\.\mailslot\CALVETO.MainApp\DoDragAndDrop";

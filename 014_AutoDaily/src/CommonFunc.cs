@@ -23,14 +23,45 @@ namespace AutoDaily
         private static extern bool CheckLicenseKey(string licenseKey, out bool expired, out long expiredCount, out long more30DaysCount);
 
         #region AutoDailyDevKit.CommonFunc と同じもの
-        public static string AccountId => AutoDailyDevKit.CommonFunc.AccountId;
-        public static bool IsCloud => AutoDailyDevKit.CommonFunc.IsCloud;
-        public static string GetClientKey() => AutoDailyDevKit.CommonFunc.GetClientKey();
-        public static string GetClientConnectionUrl() => AutoDailyDevKit.CommonFunc.GetClientConnectionUrl();
-        public static string GetAccountName() => AutoDailyDevKit.CommonFunc.GetAccountName();
-        public static void CopyDirectory(string sourceFolder, string destFolder) => AutoDailyDevKit.CommonFunc.CopyDirectory(sourceFolder, destFolder);
-        public static void SetProfileValue(string section, string key, string value, string fileName) => AutoDailyDevKit.CommonFunc.SetProfileValue(section, key, value, fileName);
-        public static bool GetInfoFromDownloadList(string textUrl, out DownloadListInfo info) => AutoDailyDevKit.CommonFunc.GetInfoFromDownloadList(textUrl, out info);
+        public static string AccountId
+        {
+            get { return AutoDailyDevKit.CommonFunc.AccountId; }
+        }
+
+        public static bool IsCloud
+        {
+            get { return AutoDailyDevKit.CommonFunc.IsCloud; }
+        }
+
+        public static string GetClientKey()
+        {
+            return AutoDailyDevKit.CommonFunc.GetClientKey();
+        }
+
+        public static string GetClientConnectionUrl()
+        {
+            return AutoDailyDevKit.CommonFunc.GetClientConnectionUrl();
+        }
+
+        public static string GetAccountName()
+        {
+            return AutoDailyDevKit.CommonFunc.GetAccountName();
+        }
+
+        public static void CopyDirectory(string sourceFolder, string destFolder)
+        {
+            AutoDailyDevKit.CommonFunc.CopyDirectory(sourceFolder, destFolder);
+        }
+
+        public static void SetProfileValue(string section, string key, string value, string fileName)
+        {
+            AutoDailyDevKit.CommonFunc.SetProfileValue(section, key, value, fileName);
+        }
+
+        public static bool GetInfoFromDownloadList(string textUrl, out DownloadListInfo info)
+        {
+            return AutoDailyDevKit.CommonFunc.GetInfoFromDownloadList(textUrl, out info);
+        }
         #endregion
 
         public static bool IsAdministrator()

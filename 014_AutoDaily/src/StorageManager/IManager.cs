@@ -13,6 +13,9 @@ namespace AutoDaily.StorageManager
         /// <summary>
         /// SQLite 対応前の管理者メッセージのログ
         /// </summary>
-        public static string AdminMessageDatabaseFilePath => GlobalParams.SettingFolderPath + "adminMessage.csv";
+        public static string AdminMessageDatabaseFilePath
+        {
+            get { return GlobalParams.SettingFolderPath + "adminMessage.csv"; }
+        }
     }
 }

@@ -8,12 +8,18 @@ namespace AutoDaily.ViewModels
     /// </summary>
     public class OthersVM : ViewModel
     {
-        private static UserSettings User => GlobalSettings.User;
+        private static UserSettings User
+        {
+            get { return GlobalSettings.User; }
+        }
 
         /// <summary>
         /// 日報・週報・月報を送信するか (添字は EnumReportType)
         /// </summary>
-        public bool[] SubmitReport => User.SubmitReport;
+        public bool[] SubmitReport
+        {
+            get { return User.SubmitReport; }
+        }
 
         /// <summary>
         /// 指定時刻に送信する (false は日付が変わったら送信する)

@@ -13,7 +13,10 @@ namespace AutoDaily.ViewModels
     /// </summary>
     public class PrinterVM : ViewModel
     {
-        private static UserSettings User => GlobalSettings.User;
+        private static UserSettings User
+        {
+            get { return GlobalSettings.User; }
+        }
 
         public bool DoWatermarkPrint
         {
@@ -28,25 +31,40 @@ namespace AutoDaily.ViewModels
         /// <summary>
         /// 透かしの指定 (WatermarkPrintInfoList の先頭)
         /// </summary>
-        public WatermarkPrintInfo Watermark => User.WatermarkPrintInfoList.First();
+        public WatermarkPrintInfo Watermark
+        {
+            get { return User.WatermarkPrintInfoList.First(); }
+        }
 
         /// <summary>
         /// Watermark.PrintPosition の順
         /// </summary>
-        public List<string> PrintPositionList => new List<string>
+        public List<string> PrintPositionList
         {
-            Properties.Resources.UiTextUpperLeft, Properties.Resources.UiTextUpperCenter, Properties.Resources.UiTextUpperRight,
-            Properties.Resources.UiTextLowerLeft, Properties.Resources.UiTextLowerCenter, Properties.Resources.UiTextLowerRight,
-        };
+            get
+            {
+                return new List<string>
+                {
+                    Properties.Resources.UiTextUpperLeft, Properties.Resources.UiTextUpperCenter, Properties.Resources.UiTextUpperRight,
+                    Properties.Resources.UiTextLowerLeft, Properties.Resources.UiTextLowerCenter, Properties.Resources.UiTextLowerRight,
+                };
+            }
+        }
 
         /// <summary>
         /// Watermark.FontColor の順
         /// </summary>
-        public List<string> FontColorList => new List<string>
+        public List<string> FontColorList
         {
-            Properties.Resources.UiTextBlack, Properties.Resources.UiTextGray, Properties.Resources.UiTextRed,
-            Properties.Resources.UiTextBlue, Properties.Resources.UiTextGreen, Properties.Resources.UiTextWhite,
-        };
+            get
+            {
+                return new List<string>
+                {
+                    Properties.Resources.UiTextBlack, Properties.Resources.UiTextGray, Properties.Resources.UiTextRed,
+                    Properties.Resources.UiTextBlue, Properties.Resources.UiTextGreen, Properties.Resources.UiTextWhite,
+                };
+            }
+        }
 
         public StringListVM ExcludedKeywords { get; } = new StringListVM(User.KeywordExclusionList);
         public StringListVM ExcludedPrinters { get; } = new StringListVM(User.PrinterExclusionList);
