@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Globalization;
-using System.Linq;
 using TalviRia;
 
 namespace AutoDailyStorage
@@ -35,8 +34,14 @@ namespace AutoDailyStorage
 
         public void AddSoftOperationInfo(SoftOperationInfo info)
         {
-            Query($"INSERT INTO {TableName}({Columns}) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)", command => command.ExecuteNonQuery(),
-                ToText(info.AccessTime), info.OperationDetail, info.Name, info.Version, info.ExeName, info.Hash, info.Path, info.Description, info.ProductName);
+            lock (_LockObj)
+            {
+                if (!DatabaseManager.ExecuteNonQuery(_ConnectionString, $"INSERT INTO {TableName}({Columns}) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)",
+                    ToText(info.AccessTime), info.OperationDetail, info.Name, info.Version, info.ExeName, info.Hash, info.Path, info.Description, info.ProductName))
+                {
+                    throw new Exception("ログ情報追加エラー");
+                }
+            }
         }
 
         /// <summary>
@@ -44,8 +49,11 @@ namespace AutoDailyStorage
         /// </summary>
         public void RemoveSoftOperationInfo(int daysBefore)
         {
-            Query($"DELETE FROM {TableName} WHERE DATE(accessTime) <= DATE((SELECT MAX(accessTime) FROM {TableName}), @p0)", command => command.ExecuteNonQuery(),
-                (-daysBefore) + " days");
+            lock (_LockObj)
+            {
+                DatabaseManager.ExecuteNonQuery(_ConnectionString, $"DELETE FROM {TableName} WHERE DATE(accessTime) <= DATE((SELECT MAX(accessTime) FROM {TableName}), @p0)",
+                    (-daysBefore) + " days");
+            }
         }
 
         /// <summary>
@@ -61,41 +69,53 @@ namespace AutoDailyStorage
         /// </summary>
         public DateTime GetLastRetentionDateOfSoftOperation(int saveDays)
         {
-            return Read($"WHERE DATE(accessTime) > DATE((SELECT MAX(accessTime) FROM {TableName}), @p0) ORDER BY accessTime LIMIT 1", (-saveDays) + " days")
-                .Select(info => info.AccessTime).FirstOrDefault();
+            var infos = Read($"WHERE DATE(accessTime) > DATE((SELECT MAX(accessTime) FROM {TableName}), @p0) ORDER BY accessTime LIMIT 1", (-saveDays) + " days");
+            return infos.Count == 0 ? new DateTime() : infos[0].AccessTime;
         }
 
         public int GetDailyInfo(DateTime dateTime, out DailyInfo dailyInfo)
         {
-            return Try(() => Work(dateTime.Date, 1,
-                (days, windows) => new DailyInfo { WorkInfo = days[0], WindowWorkInfoList = windows }), out dailyInfo);
+            List<WorkInfo> days;
+            List<WindowWorkInfo> windows;
+            int sum;
+            var result = ReadWork(dateTime.Date, 1, out days, out windows, out sum);
+            dailyInfo = result == 0 ? new DailyInfo { WorkInfo = days[0], WindowWorkInfoList = windows } : null;
+            return result;
         }
 
         public int GetWeeklyInfo(DateTime dateTime, out WeeklyInfo weeklyInfo)
         {
-            return Try(() => Work(WeekStart(dateTime), 7,
-                (days, windows) => new WeeklyInfo { WorkInfoList = days, WindowWorkInfoList = windows, SumOfManipulationTime = windows.Sum(x => x.SumOfManipulationTime) }), out weeklyInfo);
+            List<WorkInfo> days;
+            List<WindowWorkInfo> windows;
+            int sum;
+            var result = ReadWork(WeekStart(dateTime), 7, out days, out windows, out sum);
+            weeklyInfo = result == 0 ? new WeeklyInfo { WorkInfoList = days, WindowWorkInfoList = windows, SumOfManipulationTime = sum } : null;
+            return result;
         }
 
         public int GetMonthlyInfo(DateTime dateTime, out MonthlyInfo monthlyInfo)
         {
-            return Try(() => Work(MonthStart(dateTime), DateTime.DaysInMonth(dateTime.Year, dateTime.Month),
-                (days, windows) => new MonthlyInfo { WorkInfoList = days, WindowWorkInfoList = windows, SumOfManipulationTime = windows.Sum(x => x.SumOfManipulationTime) }), out monthlyInfo);
+            List<WorkInfo> days;
+            List<WindowWorkInfo> windows;
+            int sum;
+            var result = ReadWork(MonthStart(dateTime), DateTime.DaysInMonth(dateTime.Year, dateTime.Month), out days, out windows, out sum);
+            monthlyInfo = result == 0 ? new MonthlyInfo { WorkInfoList = days, WindowWorkInfoList = windows, SumOfManipulationTime = sum } : null;
+            return result;
         }
 
         public int GetDailyPrinterLogInfo(DateTime dateTime, out PrinterLogInfo printerLogInfo)
         {
-            return Try(() => PrinterLog(dateTime.Date, dateTime.Date.AddDays(1)), out printerLogInfo);
+            return ReadPrinterLog(dateTime.Date, dateTime.Date.AddDays(1), out printerLogInfo);
         }
 
         public int GetWeeklyPrinterLogInfo(DateTime dateTime, out PrinterLogInfo printerLogInfo)
         {
-            return Try(() => PrinterLog(WeekStart(dateTime), WeekStart(dateTime).AddDays(7)), out printerLogInfo);
+            return ReadPrinterLog(WeekStart(dateTime), WeekStart(dateTime).AddDays(7), out printerLogInfo);
         }
 
         public int GetMonthlyPrinterLogInfo(DateTime dateTime, out PrinterLogInfo printerLogInfo)
         {
-            return Try(() => PrinterLog(MonthStart(dateTime), MonthStart(dateTime).AddMonths(1)), out printerLogInfo);
+            return ReadPrinterLog(MonthStart(dateTime), MonthStart(dateTime).AddMonths(1), out printerLogInfo);
         }
 
         private static DateTime WeekStart(DateTime dateTime)
@@ -109,48 +129,86 @@ namespace AutoDailyStorage
         }
 
         /// <summary>
-        /// 読めたら 0、読めなければ 1 (info は null)
+        /// 読めたら 0、読めなければ 1 (printerLogInfo は null)
         /// </summary>
-        private int Try<T>(Func<T> read, out T info) where T : class
+        private int ReadPrinterLog(DateTime start, DateTime end, out PrinterLogInfo printerLogInfo)
         {
+            printerLogInfo = null;
             try
             {
-                info = read();
+                var list = new List<PrintOperationInfoEx>();
+                PrinterLogReader.Read(start, end, list);
+                printerLogInfo = new PrinterLogInfo { PrinterLogList = list };
                 return 0;
             }
             catch (Exception e)
             {
                 Message?.Invoke("StorageManager read error: " + e.ToString());
-                info = null;
                 return 1;
             }
         }
 
-        private PrinterLogInfo PrinterLog(DateTime start, DateTime end)
-        {
-            var list = new List<PrintOperationInfoEx>();
-            PrinterLogReader.Read(start, end, list);
-            return new PrinterLogInfo { PrinterLogList = list };
-        }
-
         /// <summary>
-        /// start から dayNum 日間のエントリから、1 日 1 件の作業時間情報とアプリケーションごとの使用時間を求める
+        /// start から dayNum 日間のエントリから、1 日 1 件の作業時間情報 (days) とアプリケーションごとの使用時間 (windows)、
+        /// その合計 (sum) を求める。読めたら 0、読めなければ 1
         /// </summary>
-        private T Work<T>(DateTime start, int dayNum, Func<List<WorkInfo>, List<WindowWorkInfo>, T> create)
+        private int ReadWork(DateTime start, int dayNum, out List<WorkInfo> days, out List<WindowWorkInfo> windows, out int sum)
         {
-            var infos = Read("WHERE accessTime >= @p0 AND accessTime < @p1 ORDER BY accessTime", ToText(start), ToText(start.AddDays(dayNum)));
-            var days = Enumerable.Range(0, dayNum).Select(i => infos.Where(info => info.AccessTime.Date == start.AddDays(i)).ToList())
-                .Select(day => day.Count == 0 ? new WorkInfo() : new WorkInfo { StartTime = day.First().AccessTime, EndTime = day.Last().AccessTime, SumOfManipulationTime = Minutes(day) })
-                .ToList();
-            var windows = infos.GroupBy(info => info.Name)
-                .Select(app => new WindowWorkInfo { WindowTitle = app.Key, SumOfManipulationTime = Minutes(app) })
-                .ToList();
-            return create(days, windows);
+            days = new List<WorkInfo>();
+            windows = new List<WindowWorkInfo>();
+            sum = 0;
+            try
+            {
+                var infos = Read("WHERE accessTime >= @p0 AND accessTime < @p1 ORDER BY accessTime", ToText(start), ToText(start.AddDays(dayNum)));
+                for (var i = 0; i < dayNum; i++)
+                {
+                    var day = new List<SoftOperationInfo>();
+                    foreach (var info in infos)
+                    {
+                        if (info.AccessTime.Date == start.AddDays(i))
+                        {
+                            day.Add(info);
+                        }
+                    }
+                    days.Add(day.Count == 0 ? new WorkInfo() : new WorkInfo { StartTime = day[0].AccessTime, EndTime = day[day.Count - 1].AccessTime, SumOfManipulationTime = Minutes(day) });
+                }
+
+                // アプリケーション (Name) ごと、最初に使った順
+                var names = new List<string>();
+                var apps = new List<List<SoftOperationInfo>>();
+                foreach (var info in infos)
+                {
+                    var index = names.IndexOf(info.Name);
+                    if (index < 0)
+                    {
+                        index = names.Count;
+                        names.Add(info.Name);
+                        apps.Add(new List<SoftOperationInfo>());
+                    }
+                    apps[index].Add(info);
+                }
+                for (var i = 0; i < names.Count; i++)
+                {
+                    windows.Add(new WindowWorkInfo { WindowTitle = names[i], SumOfManipulationTime = Minutes(apps[i]) });
+                    sum += windows[i].SumOfManipulationTime;
+                }
+                return 0;
+            }
+            catch (Exception e)
+            {
+                Message?.Invoke("StorageManager read error: " + e.ToString());
+                return 1;
+            }
         }
 
         private static int Minutes(IEnumerable<SoftOperationInfo> infos)
         {
-            return infos.Select(info => info.AccessTime.Ticks / TimeSpan.TicksPerMinute).Distinct().Count();
+            var minutes = new HashSet<long>();
+            foreach (var info in infos)
+            {
+                minutes.Add(info.AccessTime.Ticks / TimeSpan.TicksPerMinute);
+            }
+            return minutes.Count;
         }
 
         private static string ToText(DateTime dateTime)
@@ -158,41 +216,35 @@ namespace AutoDailyStorage
             return dateTime.ToString(AutoDailyDevKit.GlobalParams.DATE_TIME_SQLITE_FORMAT, new CultureInfo("en-US"));
         }
 
-        private List<SoftOperationInfo> Read(string condition, params object[] values)
-        {
-            return Query($"SELECT {Columns} FROM {TableName} {condition}", command =>
-            {
-                var infos = new List<SoftOperationInfo>();
-                using (var reader = command.ExecuteReader())
-                {
-                    Func<int, string> text = i => reader[i] as string;
-                    while (reader.Read())
-                    {
-                        infos.Add(SoftOperationInfo.Create(reader.GetDateTime(0), text(1), text(2), text(3), text(4), text(5), text(6), text(7), text(8)));
-                    }
-                }
-                return infos;
-            }, values);
-        }
-
         /// <summary>
         /// values は順に @p0, @p1, ... に渡す
         /// </summary>
-        private T Query<T>(string sql, Func<SQLiteCommand, T> func, params object[] values)
+        private List<SoftOperationInfo> Read(string condition, params object[] values)
         {
+            var infos = new List<SoftOperationInfo>();
             lock (_LockObj)
             {
                 using (var connection = new SQLiteConnection(_ConnectionString))
-                using (var command = new SQLiteCommand(sql, connection))
                 {
                     connection.Open();
-                    for (var i = 0; i < values.Length; i++)
+                    using (var command = new SQLiteCommand($"SELECT {Columns} FROM {TableName} {condition}", connection))
                     {
-                        command.Parameters.AddWithValue("@p" + i, values[i]);
+                        for (var i = 0; i < values.Length; i++)
+                        {
+                            command.Parameters.AddWithValue("@p" + i, values[i]);
+                        }
+                        using (var reader = command.ExecuteReader())
+                        {
+                            while (reader.Read())
+                            {
+                                infos.Add(SoftOperationInfo.Create(reader.GetDateTime(0), reader[1] as string, reader[2] as string, reader[3] as string,
+                                    reader[4] as string, reader[5] as string, reader[6] as string, reader[7] as string, reader[8] as string));
+                            }
+                        }
                     }
-                    return func(command);
                 }
             }
+            return infos;
         }
     }
 }
