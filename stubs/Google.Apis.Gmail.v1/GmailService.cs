@@ -3,24 +3,19 @@
 // into the folder named by the GMAIL_STUB_OUTBOX environment variable, or GmailOutbox under the
 // temp path, and returns a Message carrying a new id.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Google.Apis.Gmail.v1.Data;
 using Google.Apis.Services;
 
 namespace Google.Apis.Gmail.v1
 {
-    public class GmailService : BaseClientService
+    // Not a BaseClientService: no request of its goes to a server, and the mail sender calls only Users and Scope.
+    public class GmailService
     {
-        public GmailService(Initializer initializer) : base(initializer)
+        public GmailService(BaseClientService.Initializer initializer)
         {
             Users = new UsersResource();
         }
-
-        public override string Name { get { return "gmail"; } }
-        public override string BaseUri { get { return "https://gmail.googleapis.com/"; } }
-        public override string BasePath { get { return ""; } }
-        public override IList<string> Features { get { return new string[0]; } }
 
         public UsersResource Users { get; private set; }
 

@@ -17,14 +17,11 @@ using Interactivity = System.Windows.Interactivity;
 
 namespace Livet.Behaviors
 {
-    /// <summary>Calls the public method MethodName of MethodTarget, with MethodParameter as its argument when one is set.</summary>
+    /// <summary>Calls the public method MethodName, which takes no argument, of MethodTarget.</summary>
     public class LivetCallMethodAction : Interactivity.TriggerAction<DependencyObject>
     {
         public static readonly DependencyProperty MethodTargetProperty =
             DependencyProperty.Register("MethodTarget", typeof(object), typeof(LivetCallMethodAction));
-
-        public static readonly DependencyProperty MethodParameterProperty =
-            DependencyProperty.Register("MethodParameter", typeof(object), typeof(LivetCallMethodAction));
 
         public object MethodTarget
         {
@@ -32,20 +29,12 @@ namespace Livet.Behaviors
             set { SetValue(MethodTargetProperty, value); }
         }
 
-        public object MethodParameter
-        {
-            get { return GetValue(MethodParameterProperty); }
-            set { SetValue(MethodParameterProperty, value); }
-        }
-
         public string MethodName { get; set; }
 
         protected override void Invoke(object parameter)
         {
             var target = MethodTarget;
-            var argument = MethodParameter;
-            var method = target.GetType().GetMethod(MethodName, argument == null ? Type.EmptyTypes : new[] { argument.GetType() });
-            method.Invoke(target, argument == null ? null : new[] { argument });
+            target.GetType().GetMethod(MethodName, Type.EmptyTypes).Invoke(target, null);
         }
     }
 }
@@ -67,8 +56,6 @@ namespace Livet.Behaviors.Messaging
 
         public string MessageKey { get; set; }
 
-        public bool InvokeActionsOnlyWhileAttatchedObjectLoaded { get; set; }
-
         private static void MessengerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var trigger = (InteractionMessageTrigger)d;
@@ -85,11 +72,6 @@ namespace Livet.Behaviors.Messaging
         private void MessageRaised(object sender, InteractionMessageRaisedEventArgs e)
         {
             if (e.Message.MessageKey != MessageKey)
-            {
-                return;
-            }
-            var element = AssociatedObject as FrameworkElement;
-            if (InvokeActionsOnlyWhileAttatchedObjectLoaded && (element == null || !element.IsLoaded))
             {
                 return;
             }
@@ -153,36 +135,24 @@ namespace Livet.Behaviors.Messaging
         protected abstract void InvokeAction(TMessage message);
     }
 
-    /// <summary>Closes, maximizes, minimizes or restores the window of the element.</summary>
+    /// <summary>Closes the window of the element (Close is the only window action).</summary>
     public class WindowInteractionMessageAction : InteractionMessageAction<WindowActionMessage>
     {
         protected override void InvokeAction(WindowActionMessage message)
         {
-            var window = Window.GetWindow(AssociatedObject);
-            switch (message.Action)
-            {
-                case WindowAction.Close:
-                    window.Close();
-                    break;
-                case WindowAction.Maximize:
-                    window.WindowState = WindowState.Maximized;
-                    break;
-                case WindowAction.Minimize:
-                    window.WindowState = WindowState.Minimized;
-                    break;
-                case WindowAction.Normal:
-                    window.WindowState = WindowState.Normal;
-                    break;
-            }
+            Window.GetWindow(AssociatedObject).Close();
         }
     }
 
-    /// <summary>Opens a new window of WindowType, owned by the element's window, with the message's ViewModel as DataContext.</summary>
+    /// <summary>
+    /// Opens a new window of WindowType, owned by the element's window, with the message's ViewModel as DataContext,
+    /// waits for it to close and puts its dialog result into Response.
+    /// </summary>
     public class TransitionInteractionMessageAction : InteractionMessageAction<TransitionMessage>
     {
         public Type WindowType { get; set; }
 
-        /// <summary>Modal waits for the window to close and puts its dialog result into Response.</summary>
+        /// <summary>Modal, the only transition the views use.</summary>
         public TransitionMode Mode { get; set; }
 
         protected override void InvokeAction(TransitionMessage message)
@@ -190,14 +160,7 @@ namespace Livet.Behaviors.Messaging
             var window = (Window)Activator.CreateInstance(WindowType);
             window.DataContext = message.ViewModel;
             window.Owner = Window.GetWindow(AssociatedObject);
-            if (Mode == TransitionMode.Modal)
-            {
-                message.Response = window.ShowDialog();
-            }
-            else
-            {
-                window.Show();
-            }
+            message.Response = window.ShowDialog();
         }
     }
 
@@ -221,8 +184,7 @@ namespace Livet.Behaviors.Messaging
             {
                 Title = message.Title,
                 Filter = message.Filter,
-                FileName = message.FileName,
-                InitialDirectory = message.InitialDirectory
+                FileName = message.FileName
             };
             message.Response = dialog.ShowDialog(Window.GetWindow(AssociatedObject)) == true ? dialog.FileNames : null;
         }

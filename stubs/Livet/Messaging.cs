@@ -46,7 +46,6 @@ namespace Livet.Messaging
 
     public enum TransitionMode
     {
-        Normal,
         Modal
     }
 
@@ -65,22 +64,15 @@ namespace Livet.Messaging
         public bool? Response { get; set; }
     }
 
-    // Same values as the WPF MessageBoxButton and MessageBoxImage.
+    // The values of the WPF MessageBoxButton and MessageBoxImage members the views name.
     public enum ConfirmationButton
     {
-        OK = 0,
-        OKCancel = 1,
-        YesNoCancel = 3,
-        YesNo = 4
+        OKCancel = 1
     }
 
     public enum ConfirmationImage
     {
-        None = 0,
-        Error = 16,
-        Question = 32,
-        Warning = 48,
-        Information = 64
+        Question = 32
     }
 
     public class ConfirmationMessage : InteractionMessage
@@ -102,10 +94,7 @@ namespace Livet.Messaging.Windows
 {
     public enum WindowAction
     {
-        Close,
-        Maximize,
-        Minimize,
-        Normal
+        Close
     }
 
     public class WindowActionMessage : InteractionMessage
@@ -135,8 +124,6 @@ namespace Livet.Messaging.IO
         public string Filter { get; set; }
 
         public string FileName { get; set; }
-
-        public string InitialDirectory { get; set; }
 
         /// <summary>The chosen paths, or null when the user cancelled.</summary>
         public string[] Response { get; set; }

@@ -10,7 +10,6 @@ namespace System.Windows.Interactivity
     internal interface IAttachable
     {
         void Attach(DependencyObject obj);
-        void Detach();
     }
 
     public static class Interaction
@@ -46,7 +45,7 @@ namespace System.Windows.Interactivity
         }
     }
 
-    /// <summary>Items are attached to the collection's element when they are added, and detached when removed.</summary>
+    /// <summary>Items are attached to the collection's element, also when they are added after it.</summary>
     public abstract class AttachableCollection<T> : FreezableCollection<T>, IAttachable where T : DependencyObject
     {
         private DependencyObject _associatedObject;
@@ -65,27 +64,11 @@ namespace System.Windows.Interactivity
             }
         }
 
-        void IAttachable.Detach()
-        {
-            foreach (IAttachable item in this)
-            {
-                item.Detach();
-            }
-            _associatedObject = null;
-        }
-
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (_associatedObject == null)
             {
                 return;
-            }
-            if (e.OldItems != null)
-            {
-                foreach (IAttachable item in e.OldItems)
-                {
-                    item.Detach();
-                }
             }
             if (e.NewItems != null)
             {

@@ -27,10 +27,6 @@ namespace System.Windows.Interactivity
         {
         }
 
-        protected virtual void OnDetaching()
-        {
-        }
-
         protected void InvokeActions(object parameter)
         {
             foreach (TriggerAction action in Actions)
@@ -46,13 +42,6 @@ namespace System.Windows.Interactivity
             OnAttached();
         }
 
-        void IAttachable.Detach()
-        {
-            OnDetaching();
-            ((IAttachable)Actions).Detach();
-            AssociatedObject = null;
-        }
-
         protected override Freezable CreateInstanceCore()
         {
             return (Freezable)Activator.CreateInstance(GetType());
@@ -62,22 +51,13 @@ namespace System.Windows.Interactivity
     /// <summary>Invokes its actions, with the event's arguments, when the element raises the event named EventName.</summary>
     public class EventTrigger : TriggerBase
     {
-        private EventInfo _event;
-        private Delegate _handler;
-
         public string EventName { get; set; }
 
         protected override void OnAttached()
         {
-            _event = AssociatedObject.GetType().GetEvent(EventName);
-            _handler = Delegate.CreateDelegate(_event.EventHandlerType, this,
-                typeof(EventTrigger).GetMethod("OnEvent", BindingFlags.Instance | BindingFlags.NonPublic));
-            _event.AddEventHandler(AssociatedObject, _handler);
-        }
-
-        protected override void OnDetaching()
-        {
-            _event.RemoveEventHandler(AssociatedObject, _handler);
+            var eventInfo = AssociatedObject.GetType().GetEvent(EventName);
+            eventInfo.AddEventHandler(AssociatedObject, Delegate.CreateDelegate(eventInfo.EventHandlerType, this,
+                typeof(EventTrigger).GetMethod("OnEvent", BindingFlags.Instance | BindingFlags.NonPublic)));
         }
 
         private void OnEvent(object sender, EventArgs e)
@@ -102,11 +82,6 @@ namespace System.Windows.Interactivity
             AssociatedObject = obj;
         }
 
-        void IAttachable.Detach()
-        {
-            AssociatedObject = null;
-        }
-
         protected override Freezable CreateInstanceCore()
         {
             return (Freezable)Activator.CreateInstance(GetType());
@@ -129,6 +104,7 @@ namespace System.Windows.Interactivity
         {
         }
 
+        // Overridden by the behaviors of 014; nothing detaches a behavior, so it is not called.
         protected virtual void OnDetaching()
         {
         }
@@ -137,12 +113,6 @@ namespace System.Windows.Interactivity
         {
             AssociatedObject = obj;
             OnAttached();
-        }
-
-        void IAttachable.Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
         }
 
         protected override Freezable CreateInstanceCore()
