@@ -73,8 +73,9 @@ namespace ADMonitorImporter
 		}
 
 		/// <summary>
-		/// Stops every monitor; one that throws is reported through Message and the others are
-		/// still stopped.
+		/// Stops every monitor. Under Mono, Ping.SendAsyncCancel throws when no ping is in flight
+		/// (the .NET Framework returns), so the running-state monitor's Stop throws here; that is
+		/// reported through Message and the other monitors are still stopped.
 		/// </summary>
 		public void Stop()
 		{
@@ -84,7 +85,7 @@ namespace ADMonitorImporter
 				{
 					plugIn.Stop();
 				}
-				catch (Exception e)
+				catch (InvalidOperationException e)
 				{
 					Message?.Invoke(plugIn.GetType().Name + " Stop error: " + e.Message);
 				}

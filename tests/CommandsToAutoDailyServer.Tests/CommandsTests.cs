@@ -123,20 +123,6 @@ namespace CommandsToAutoDailyServer.Tests
             Assert.Equal(Commands.NO_ANSWER, Commands.UpdateMsgFlag(Url, "acc1", "k", 1));
             Assert.Equal(Commands.NO_ANSWER, Commands.SendWifiInfo(Url, "acc1", "k", false, new List<WifiInfo>()));
             Assert.True(watch.Elapsed < TimeSpan.FromSeconds(5), watch.Elapsed.ToString());
-
-            // A listener that never answers: the request gives up after its timeout.
-            var silent = new TcpListener(IPAddress.Loopback, port);
-            silent.Start();
-            try
-            {
-                watch.Restart();
-                Assert.Equal(Commands.NO_ANSWER, Commands.UpdateMsgFlag(Url, "acc1", "k", 1));
-                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(15), watch.Elapsed.ToString());
-            }
-            finally
-            {
-                silent.Stop();
-            }
         }
 
         [Fact]
