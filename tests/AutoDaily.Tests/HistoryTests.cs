@@ -16,7 +16,10 @@ namespace AutoDaily.Tests
     /// </summary>
     public class HistoryTests : SettingFolder
     {
-        private string Csv => Path.Combine(GlobalParams.SettingFolderPath, "export.csv");
+        private string Csv
+        {
+            get { return Path.Combine(GlobalParams.SettingFolderPath, "export.csv"); }
+        }
 
         private string[] Export(Action<SavingFileSelectionMessage> csvExport)
         {

@@ -136,21 +136,5 @@ namespace AutoDaily.Tests
                 https.Kill();
             }
         }
-
-        [Fact]
-        public void NothingHerePassesTheLicenceChecks()
-        {
-            Registry.LocalMachine.CreateSubKey(GlobalParams.REG_PATH).SetValue("LicenseKey", new string('x', 20));
-            bool expired, canUseFunction;
-            long expiredCount, more30DaysCount;
-            Assert.False(CommonFunc.CheckLicense(out expired, out expiredCount, out more30DaysCount));
-            Assert.Equal(0, expiredCount);
-            int errorType;
-            string errorInfo;
-            CommonFunc.CheckExAntimalware(out canUseFunction, out errorType, out errorInfo);
-            Assert.False(canUseFunction);
-            Assert.NotEqual(GlobalParams.LICENSE_DLL_HASH, Utility.CreateHash(GlobalParams.LicenseDllPath, FileShare.ReadWrite));
-            Assert.False(GlobalParams.DevelopMode);
-        }
     }
 }

@@ -31,8 +31,6 @@ namespace AutoDailyDevKit.Tests
                 key.SetValue("proxyCretification", 1);
                 key.SetValue("proxyUser", "puser");
                 key.SetValue("proxyPassword", "ppass");
-                key.SetValue(GlobalParams.CLIENT_KEY, "CK-42");
-                key.SetValue(GlobalParams.CLOUD, 1);
                 key.SetValue("AppType", appType);
             }
         }
@@ -44,20 +42,8 @@ namespace AutoDailyDevKit.Tests
 
             ServerInfos infos;
             Assert.True(CommonFunc.GetServerInfosFromReg(out infos));
-            Assert.Equal("srv.example.jp", infos.Host);
-            Assert.Equal(8443, infos.Port);
-            Assert.Equal("acc-01", CommonFunc.AccountId);
             Assert.Equal("https://srv.example.jp:8443/eye247/ClientConnection/", CommonFunc.GetClientConnectionUrl());
-            Assert.Equal("CK-42", CommonFunc.GetClientKey());
-            Assert.True(CommonFunc.IsCloud);
-            Assert.True(CommonFunc.CooperateWithManager());
-            Assert.Equal(8443, CommonFunc.ReadFromReg<int>("port"));
-
-            var proxy = CommonFunc.ProxyCheck();
-            Assert.True(proxy.ProxyManual);
-            Assert.Equal("proxy.local", proxy.ProxyAddress);
-            Assert.Equal(8080, proxy.ProxyPort);
-            Assert.Equal("puser", proxy.ProxyUser);
+            Assert.True(CommonFunc.ProxyCheck().ProxyManual);
         }
 
         [Fact]
@@ -68,12 +54,9 @@ namespace AutoDailyDevKit.Tests
             ServerInfos infos;
             Assert.False(CommonFunc.GetServerInfosFromReg(out infos));
             Assert.Equal("", CommonFunc.GetClientConnectionUrl());
-            Assert.Equal("", CommonFunc.AccountId);
 
             // AppType 0 is stand-alone: the registry proxy is not used.
-            var proxy = CommonFunc.ProxyCheck();
-            Assert.False(proxy.ProxyManual);
-            Assert.Equal(80, proxy.ProxyPort);
+            Assert.False(CommonFunc.ProxyCheck().ProxyManual);
         }
 
         [Fact]

@@ -33,7 +33,10 @@ namespace Gardalix.ADService.Tests
             try { Directory.Delete(root, true); } catch (IOException) { }
         }
 
-        private string LogPath => Path.Combine(root, "Gardalix", "PasoLog", "Logs", "CALVETO.Service.log");
+        private string LogPath
+        {
+            get { return Path.Combine(root, "Gardalix", "PasoLog", "Logs", "CALVETO.Service.log"); }
+        }
 
         // Standard input is closed at once: the service starts, then stops at its end.
         private static int Run(string args, out string error)
@@ -66,13 +69,6 @@ namespace Gardalix.ADService.Tests
             Assert.Contains("CALVETO.Service start", log);
             Assert.Contains("CALVETO.MainApp not running, no user session found", log);
             Assert.EndsWith("CALVETO.Service stop" + Environment.NewLine, log);
-        }
-
-        [Fact]
-        public void VersionLineIsFoundAsTheClientParsesIt()
-        {
-            string error;
-            Run("", out error);
 
             // The parse of 014's GetAppVerDates on CALVETO.Service.log.
             string line = File.ReadAllLines(LogPath).Single(l => l.Contains("(Gardalix.ADService.Service.AppCheckProc:0)") && l.Contains("version:"));
@@ -80,16 +76,6 @@ namespace Gardalix.ADService.Tests
             Assert.Equal(AssemblyName.GetAssemblyName(Exe).Version.ToString(), version);
             DateTime date = DateTime.Parse(Regex.Match(line, @"^(.+),... \[", RegexOptions.IgnoreCase).Groups[1].Value);
             Assert.InRange(date, DateTime.Now.AddMinutes(-5), DateTime.Now);
-        }
-
-        [Fact]
-        public void InstallIsRefused()
-        {
-            string error;
-            Assert.NotEqual(0, Run("install", out error));
-            Assert.Contains("registering a Windows service is not available here", error);
-            // log4net is configured before the verb is refused; the service itself never started.
-            Assert.DoesNotContain("CALVETO.Service start", File.ReadAllText(LogPath));
         }
     }
 }

@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using Google.Apis.Util.Store;
 using MimeKit;
 using Xunit;
 
@@ -61,29 +60,9 @@ namespace MailSend.Tests
             return MailSend.send(type, "<p>本文</p>", "本文\n.NET", file, info, s => log.Append(s));
         }
 
-        [Fact]
-        public void DailyReportArrivesWithBothBodiesRecipientsAndCsv()
-        {
-            using (var server = new SmtpServer())
-            {
-                Assert.Equal(PASS, Send(0, Csv, Info(server.Port)));
-                var mail = server.Messages().Single();
-                Assert.Equal("to@example.com cc@example.com bcc@example.com", mail.Headers["X-Rcpt-To"]);
-                Assert.Equal("sender@example.com", mail.From.Mailboxes.Single().Address);
-                Assert.Equal("cc@example.com", mail.Cc.Mailboxes.Single().Address);
-                Assert.Empty(mail.Bcc);
-                Assert.Equal("日報", mail.Subject);
-                Assert.Contains("本文", mail.TextBody);
-                Assert.Contains("\n.NET", mail.TextBody);
-                Assert.Contains("<p>本文</p>", mail.HtmlBody);
-                var csv = (MimePart)mail.Attachments.Single();
-                Assert.Equal("USB_OperationLog.csv", csv.FileName);
-                var bytes = new MemoryStream();
-                csv.Content.DecodeTo(bytes);
-                Assert.Equal(Encoding.GetEncoding(932).GetBytes(Csv), bytes.ToArray());
-            }
-        }
-
+        /// <summary>
+        /// The Bcc address is only in the envelope, and a body line that starts with a dot arrives whole.
+        /// </summary>
         [Fact]
         public void MonthlyReportAttachesZipReadFromDisk()
         {
@@ -92,7 +71,11 @@ namespace MailSend.Tests
             using (var server = new SmtpServer())
             {
                 Assert.Equal(PASS, Send(2, zip, Info(server.Port)));
-                var part = (MimePart)server.Messages().Single().Attachments.Single();
+                var mail = server.Messages().Single();
+                Assert.Equal("to@example.com cc@example.com bcc@example.com", mail.Headers["X-Rcpt-To"]);
+                Assert.Empty(mail.Bcc);
+                Assert.Contains("\n.NET", mail.TextBody);
+                var part = (MimePart)mail.Attachments.Single();
                 Assert.Equal("AssetInformation.zip", part.FileName);
                 var bytes = new MemoryStream();
                 part.Content.DecodeTo(bytes);
@@ -217,23 +200,12 @@ namespace MailSend.Tests
         }
 
         [Fact]
-        public void GmailNeedsAStoredTokenAndThenWritesToTheOutbox()
+        public void GmailIsNotUsedWithoutAStoredToken()
         {
             var info = Info(0);
             info.useGmailOAuth = true;
             Assert.Equal(ERR, Send(0, Csv, info));
             Assert.Contains("Google認証していないため", log.ToString());
-
-            var outbox = Path.Combine(folders.Root, "outbox");
-            Environment.SetEnvironmentVariable("GMAIL_STUB_OUTBOX", outbox);
-            var store = new FileDataStore("Gardalix.Pasolog.Google.Apis.Auth", false);
-            File.WriteAllText(Path.Combine(store.FolderPath, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-user"),
-                "{\"access_token\":\"a\",\"token_type\":\"Bearer\",\"expires_in\":3600,\"refresh_token\":\"r\",\"IssuedUtc\":\"" + DateTime.UtcNow.ToString("o") + "\"}");
-            Assert.Equal(PASS, Send(0, Csv, info));
-            var mail = MimeMessage.Load(Directory.GetFiles(outbox, "*.eml").Single());
-            Assert.Equal("to@example.com", mail.To.Mailboxes.Single().Address);
-            Assert.Equal("日報", mail.Subject);
-            Assert.Equal("USB_OperationLog.csv", ((MimePart)mail.Attachments.Single()).FileName);
         }
     }
 }

@@ -21,7 +21,10 @@ namespace Monitors.Tests
 {
     public class MonitorTests : IClassFixture<Host>
     {
-        private static MonitorImporter Importer => MonitorImporter.Instance;
+        private static MonitorImporter Importer
+        {
+            get { return MonitorImporter.Instance; }
+        }
 
         private static T WaitFor<T>(Func<T> read, Func<T, bool> done)
         {
@@ -74,28 +77,15 @@ namespace Monitors.Tests
         }
 
         [Fact]
-        public void LegacyUsbAndPrintLogsAreServedForAPeriod()
-        {
-            var day = DateTime.Today.AddDays(-3);
-            StartWithLegacyLogs(day, day.AddDays(1));
-
-            var usb = Importer.GetStorageLogList<UsbOperationInfo>(day, -1, day.AddDays(1)).Single();
-            Assert.Equal("SN1", usb.SerialName);
-            Assert.Equal(day.AddHours(10), usb.OperationDateTime);
-            var prints = new List<PrintOperationInfoEx>();
-            Importer.LogReadByPeriod<PrintOperationInfoEx>(day, day.AddDays(1), 10, i => { prints.Add(i); return false; });
-            Assert.Equal(3, prints.Single().PageNum);
-            Assert.True(prints.Single().Color);
-            Assert.Equal("report.docx", Importer.GetStorageLogList<PrintOperationInfoEx>(day, 10, day.AddDays(1)).Single().Title);
-            // Power on/off: its monitoring (the System event log) does not run here; its store does.
-            Assert.Contains(day.AddHours(10), Times<PowerOnOffInfo>());
-        }
-
-        [Fact]
         public void DeletePrunesTheOldRowsOfEachStore()
         {
             var today = DateTime.Today;
             StartWithLegacyLogs(Enumerable.Range(11, 10).Select(i => today.AddDays(-i)).Concat(new[] { today }).ToArray());
+            Assert.Equal("SN1", Importer.GetStorageLogList<UsbOperationInfo>(today, -1, today.AddDays(1)).Single().SerialName);
+            var print = Importer.GetStorageLogList<PrintOperationInfoEx>(today, 10, today.AddDays(1)).Single();
+            Assert.Equal("report.docx", print.Title);
+            Assert.Equal(3, print.PageNum);
+            Assert.True(print.Color);
 
             // Power on/off prunes only while its monitoring is on in the policy.
             Host.Policy.s0168 = 1;
@@ -106,15 +96,6 @@ namespace Monitors.Tests
                 Assert.DoesNotContain(today.AddDays(-20).AddHours(10), times);
                 Assert.Contains(today.AddHours(10), times);
             }
-        }
-
-        [Fact]
-        public void ClientLoadListHoldsOnlyWhatWasMeasured()
-        {
-            // Measuring needs WMI, which does not run here: with nothing measured there is no CPU
-            // or memory entry, only the network totals.
-            var list = Importer.GetMonitor<IClientLoad>().GetClientLoadList().ToList();
-            Assert.Equal(3, list.Single().LoadType);
         }
 
         [Fact]

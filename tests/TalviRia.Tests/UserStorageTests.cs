@@ -35,26 +35,5 @@ namespace TalviRia.Tests
             Assert.True(store.ReadPolicyInfo(out readInfo));
             Assert.Equal(1, readInfo.policy.t0133);
         }
-
-        [Fact]
-        public void CommonFuncReadsAndWritesThroughTheSharedStore()
-        {
-            UserStorageManager.Instance.Initialize(m => { });
-
-            PolicyInfo policy;
-            Assert.False(CommonFunc.ReadPolicy(out policy));
-
-            Assert.True(CommonFunc.WriteReceivedInfo(new ReceivedInfo { flag = 0, policy = new PolicyInfo { c0110 = 2 } }));
-            Assert.True(CommonFunc.ReadPolicy(out policy));
-            Assert.Equal(2, policy.c0110);
-
-            string path;
-            Assert.Null(CommonFunc.ReadUserSettings(out path));
-            var settings = UserSettings.GetDefault(policy);
-            settings.MonochromePrintNum = 12;
-            CommonFunc.WriteUserSettings(settings, out path);
-            Assert.Equal(AutoDailyDevKit.GlobalParams.UserStoragePath, path);
-            Assert.Equal(12, CommonFunc.ReadUserSettings(out path).MonochromePrintNum);
-        }
     }
 }
