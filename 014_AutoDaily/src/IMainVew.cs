@@ -6,7 +6,7 @@ namespace AutoDaily
         void ShowCustomBalloonTip(string message);
         void ShowApp();
         void ExitApp();
-        void ShowConfirmWindow();
+        void ShowConfirmWindow(ViewModels.ConfirmWindowVM confirm);
         void ShowUpdateWindow();
     }
 }

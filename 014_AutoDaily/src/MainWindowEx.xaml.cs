@@ -116,19 +116,18 @@ namespace AutoDaily
 
         private void UpdateCheck_Click(object sender, RoutedEventArgs e)
         {
-            ShowConfirmWindow();
+            ShowConfirmWindow(new ConfirmWindowVM());
         }
 
         /// <summary>
-        /// 更新の確認画面。ConfirmWindowVM.Download は閉じる要求を出すだけなので、それで閉じられ、
+        /// 更新の確認画面 (confirm はダウンロードリストを確認済み)。ConfirmWindowVM.Download は閉じる要求を出すだけなので、それで閉じられ、
         /// 新しいバージョンがあれば MainWindowVM が別スレッドで取得してセットアップを起動する
         /// </summary>
-        public void ShowConfirmWindow()
+        public void ShowConfirmWindow(ConfirmWindowVM confirm)
         {
             Dispatcher.Invoke(() =>
             {
-                var window = new ConfirmWindow { Owner = this };
-                var confirm = (ConfirmWindowVM)window.DataContext;
+                var window = new ConfirmWindow { Owner = this, DataContext = confirm };
                 var download = false;
                 confirm.Messenger.Raised += (sender, e) => download = true;
                 window.ShowDialog();

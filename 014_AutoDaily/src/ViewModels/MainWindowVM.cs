@@ -72,7 +72,7 @@ namespace AutoDaily.ViewModels
                 }
                 if (user.UpdateType == (int)EnumUpdateType.UPDATE_AUTOMATICALLY)
                 {
-                    View?.ShowConfirmWindow();
+                    View?.ShowConfirmWindow(confirm);
                     return;
                 }
                 string setupFilePath;
