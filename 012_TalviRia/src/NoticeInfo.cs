@@ -224,9 +224,10 @@ namespace TalviRia
 
         /// <summary>
         /// The reader is only valid inside the action, because the connection is disposed on
-        /// return. Exceptions from open or query are passed to the caller.
+        /// return. Exceptions from open or query are passed to the caller. values are bound to
+        /// @p0, @p1, ... in order.
         /// </summary>
-        public static void GetRecord(string connectionString, string query, Action<SQLiteDataReader> action)
+        public static void GetRecord(string connectionString, string query, Action<SQLiteDataReader> action, params object[] values)
         {
             using (SQLiteConnection dbConn = new SQLiteConnection(connectionString))
             {
@@ -236,6 +237,10 @@ namespace TalviRia
                 using (SQLiteCommand command = dbConn.CreateCommand())
                 {
                     command.CommandText = query;
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        command.Parameters.AddWithValue("@p" + i, values[i]);
+                    }
                     using (SQLiteDataReader reader = command.ExecuteReader())
                     {
                         if (action != null)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Globalization;
 using TalviRia;
 
@@ -224,25 +223,14 @@ namespace AutoDailyStorage
             var infos = new List<SoftOperationInfo>();
             lock (_LockObj)
             {
-                using (var connection = new SQLiteConnection(_ConnectionString))
+                DatabaseManager.GetRecord(_ConnectionString, $"SELECT {Columns} FROM {TableName} {condition}", reader =>
                 {
-                    connection.Open();
-                    using (var command = new SQLiteCommand($"SELECT {Columns} FROM {TableName} {condition}", connection))
+                    while (reader.Read())
                     {
-                        for (var i = 0; i < values.Length; i++)
-                        {
-                            command.Parameters.AddWithValue("@p" + i, values[i]);
-                        }
-                        using (var reader = command.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                infos.Add(SoftOperationInfo.Create(reader.GetDateTime(0), reader[1] as string, reader[2] as string, reader[3] as string,
-                                    reader[4] as string, reader[5] as string, reader[6] as string, reader[7] as string, reader[8] as string));
-                            }
-                        }
+                        infos.Add(SoftOperationInfo.Create(reader.GetDateTime(0), reader[1] as string, reader[2] as string, reader[3] as string,
+                            reader[4] as string, reader[5] as string, reader[6] as string, reader[7] as string, reader[8] as string));
                     }
-                }
+                }, values);
             }
             return infos;
         }
