@@ -770,6 +770,7 @@ namespace AutoDaily
                 storageManager.Message = (m) => { AutoDailyLogger.Log.Info(m); };
                 // Other code looks up the storage manager under the "StorageManager" key.
                 Current.Properties["StorageManager"] = storageManager;
+                CommonFunc.DeleteOldReportData(storageManager);
             }
             catch (Exception ex)
             {

@@ -7,6 +7,7 @@ using System.Management;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using AutoDailyDevKit;
+using AutoDailyStorage;
 using Newtonsoft.Json;
 
 namespace AutoDaily
@@ -159,15 +160,17 @@ namespace AutoDaily
         {
             string userSettingsFilePath;
             var userSettings = TalviRia.CommonFunc.ReadUserSettings(out userSettingsFilePath);
-            if (userSettings == null)
+            var created = userSettings == null;
+            if (created)
             {
                 AutoDailyLogger.Log.Info("UserSettings not found, default settings are used");
                 userSettings = UserSettings.GetDefault(policyInfo);
                 WriteUserSettings(userSettings);
             }
-            // スタンドアロン版: 管理者設定 (009 が書く) があれば [IgnoreImporting] 以外の項目を取り込んで保存する
+            // スタンドアロン版: 管理者設定 (009 が適用した日時を LastDateTime に書く) が、ユーザ設定の作成、最後の変更または取り込みより後に
+            // 適用されていれば、[IgnoreImporting] 以外の項目を取り込み、取り込んだ日時を LastDateTime にして保存する
             var adminSettings = GlobalSettings.CooperateWithServer ? null : AutoDailyDevKit.CommonFunc.DeserializeByPassword(new UserSettings(), AutoDailyDevKit.GlobalParams.AdminUserSettingsFilePath);
-            if (adminSettings != null)
+            if (adminSettings != null && (created || adminSettings.LastDateTime > userSettings.LastDateTime))
             {
                 foreach (var property in typeof(UserSettings).GetProperties())
                 {
@@ -176,29 +179,63 @@ namespace AutoDaily
                         property.SetValue(userSettings, property.GetValue(adminSettings, null), null);
                     }
                 }
+                userSettings.LastDateTime = DateTime.Now;
                 WriteUserSettings(userSettings);
             }
+            SetPeriodExpired(userSettings, periodExpiredBeforeSettings);
+            periodExpiredBeforeSettings = 0;
             return userSettings;
         }
+
+        /// <summary>
+        /// ユーザ設定を読む前 (起動時の Wi-Fi 情報送信) に受けたサーバの応答。ReadUserSettings が立てる
+        /// </summary>
+        private static int periodExpiredBeforeSettings;
 
         /// <summary>
         /// サーバの応答が 7 (体験版期限切れ) / 8 (ライセンス期限切れ) ならユーザ設定に立てて保存する
         /// </summary>
         public static void SetPeriodExpired(int ret)
         {
+            if (GlobalSettings.User == null)
+            {
+                periodExpiredBeforeSettings = ret;
+                return;
+            }
+            SetPeriodExpired(GlobalSettings.User, ret);
+        }
+
+        private static void SetPeriodExpired(UserSettings userSettings, int ret)
+        {
             if (ret == 7)
             {
-                GlobalSettings.User.DemoPeriodExpired = true;
+                userSettings.DemoPeriodExpired = true;
             }
             else if (ret == 8)
             {
-                GlobalSettings.User.LicensePeriodExpired = true;
+                userSettings.LicensePeriodExpired = true;
             }
             else
             {
                 return;
             }
-            WriteUserSettings(GlobalSettings.User);
+            WriteUserSettings(userSettings);
+        }
+
+        /// <summary>
+        /// 設定でレポートデータを自動削除するとき、ElapsedMonthIfDeleteAutomatically か月以上前の日のエントリを削除する
+        /// (RemoveSoftOperationInfo の日数は最新エントリの日から数える)
+        /// </summary>
+        public static void DeleteOldReportData(IManagerOperation manager)
+        {
+            var user = GlobalSettings.User;
+            if (user.DeleteAutomaticallyDailyReport)
+            {
+                foreach (var latest in manager.GetSoftOperationInfoList(1))
+                {
+                    manager.RemoveSoftOperationInfo((latest.AccessTime.Date - DateTime.Today.AddMonths(-user.ElapsedMonthIfDeleteAutomatically)).Days);
+                }
+            }
         }
 
         public static void WriteUserSettings(UserSettings userSettings)

@@ -8,5 +8,6 @@ namespace AutoDaily
         void ExitApp();
         void ShowConfirmWindow(ViewModels.ConfirmWindowVM confirm);
         void ShowUpdateWindow();
+        void ShowMailSubmitFailed(EnumReportType type);
     }
 }

@@ -80,6 +80,7 @@ namespace AutoDaily
             html = plain = null;
             List<WorkInfo> days;
             List<WindowWorkInfo> windows;
+            List<WindowWorkInfoEx> series = null;
             PrinterLogInfo printerLog;
             int ret;
             if (info.Type == EnumReportType.DAILY)
@@ -88,6 +89,8 @@ namespace AutoDaily
                 ret = reader.GetDailyInfo(info.Target, out daily) + reader.GetDailyPrinterLogInfo(info.Target, out printerLog);
                 days = daily == null ? null : new List<WorkInfo> { daily.WorkInfo };
                 windows = daily?.WindowWorkInfoList;
+                // 日報は設定で時系列表示にできる
+                series = GlobalSettings.User.TimeSeriesDisplay ? daily?.WindowWorkInfoExList : null;
             }
             else if (info.Type == EnumReportType.WEEKLY)
             {
@@ -127,10 +130,21 @@ namespace AutoDaily
             }
             h.Append("</table>\r\n");
 
-            AppendTable(h, t, Properties.Resources.UiTextAppName, new[] { Properties.Resources.UiTextAppName, Properties.Resources.UiTextManipulationTime });
-            foreach (var window in windows.OrderByDescending(w => w.SumOfManipulationTime))
+            if (series != null)
             {
-                AppendRow(h, t, "td", new[] { window.WindowTitle, Minutes(window.SumOfManipulationTime) });
+                AppendTable(h, t, Properties.Resources.UiTextAppName, new[] { Properties.Resources.UiTextStartTime, Properties.Resources.UiTextEndTime, Properties.Resources.UiTextAppName });
+                foreach (var window in series)
+                {
+                    AppendRow(h, t, "td", new[] { window.StartTime.ToString("HH:mm", CultureInfo.InvariantCulture), window.EndTime.ToString("HH:mm", CultureInfo.InvariantCulture), window.WindowTitle });
+                }
+            }
+            else
+            {
+                AppendTable(h, t, Properties.Resources.UiTextAppName, new[] { Properties.Resources.UiTextAppName, Properties.Resources.UiTextManipulationTime });
+                foreach (var window in windows.OrderByDescending(w => w.SumOfManipulationTime))
+                {
+                    AppendRow(h, t, "td", new[] { window.WindowTitle, Minutes(window.SumOfManipulationTime) });
+                }
             }
             h.Append("</table>\r\n");
 

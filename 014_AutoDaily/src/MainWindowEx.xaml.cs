@@ -23,6 +23,8 @@ namespace AutoDaily
         {
             InitializeComponent();
             ((MainWindowVM)DataContext).View = this;
+            // 管理者が設定ボタンを隠す設定にしたときは出さない
+            SettingsButton.Visibility = GlobalSettings.User.HideSettingButton ? Visibility.Collapsed : Visibility.Visible;
 
             var menu = new Forms.ContextMenuStrip();
             menu.Items.Add(Properties.Resources.UiTextShow, null, (sender, e) => ShowApp());
@@ -47,9 +49,30 @@ namespace AutoDaily
             ShowCustomBalloonTip(Properties.Resources.UiMsgReportsUsage);
         }
 
+        /// <summary>
+        /// レポート送信のタスクからも呼ばれる。ExitApp はそのタスクの終了を待つので、UI スレッドを待たない
+        /// </summary>
         public void ShowCustomBalloonTip(string message)
         {
-            Dispatcher.Invoke(() => notifyIcon.ShowBalloonTip(BALLOON_TIMEOUT, GlobalParams.ProductName, message, Forms.ToolTipIcon.Info));
+            Dispatcher.BeginInvoke(new Action(() => notifyIcon.ShowBalloonTip(BALLOON_TIMEOUT, GlobalParams.ProductName, message, Forms.ToolTipIcon.Info)));
+        }
+
+        /// <summary>
+        /// 定時のレポート送信の失敗を知らせる (レポート送信のタスクを待たせない)。「次回から表示しない」は NoShowDialogBoxAnymore[type] に保存する
+        /// </summary>
+        public void ShowMailSubmitFailed(EnumReportType type)
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                var win = new MessageBoxCheck { Title = GlobalParams.ProductName };
+                var vm = (MessageBoxCheckVM)win.DataContext;
+                vm.Message = Properties.Resources.UiTextMailSubmitFailed;
+                if (win.ShowDialog() == true)
+                {
+                    GlobalSettings.User.NoShowDialogBoxAnymore[(int)type] = vm.NoShowAnymore;
+                    CommonFunc.WriteUserSettings(GlobalSettings.User);
+                }
+            }));
         }
 
         /// <summary>

@@ -75,6 +75,7 @@ namespace AutoDaily {
                     }
                     // 件名とコメントは「今すぐ送信」と同じく作る
                     var done = new ManualResetEvent(false);
+                    var success = false;
                     if (MailSendWrapper.SendAsync(new SendReportInfo() {
                         Type = type,
                         Target = target,
@@ -82,8 +83,12 @@ namespace AutoDaily {
                         Subject = CommonFunc.ReplaceTitleTemplate(user.TitleTemplate[(int)type], target),
                         Comment = user.Comment ?? "",
                         AttachedFileContent = "",
-                    }, InfoReader, new SmtpInfoCreator(), success => done.Set())) {
+                    }, InfoReader, new SmtpInfoCreator(), result => { success = result; done.Set(); })) {
                         done.WaitOne();
+                    }
+                    // 失敗は、その種類の「次回から表示しない」がなければ画面に知らせる
+                    if (!success && !user.NoShowDialogBoxAnymore[(int)type]) {
+                        View?.ShowMailSubmitFailed(type);
                     }
                 }
                 if (sent) {

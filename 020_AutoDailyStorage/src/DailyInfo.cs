@@ -16,5 +16,10 @@ namespace AutoDailyStorage
         /// アプリケーション使用状況
         /// </summary>
         public List<WindowWorkInfo> WindowWorkInfoList { get; set; }
+
+        /// <summary>
+        /// 時系列のアプリケーション使用状況 (使用した順)
+        /// </summary>
+        public List<WindowWorkInfoEx> WindowWorkInfoExList { get; set; }
     }
 }

@@ -77,8 +77,9 @@ namespace AutoDailyStorage
             List<WorkInfo> days;
             List<WindowWorkInfo> windows;
             int sum;
-            var result = ReadWork(dateTime.Date, 1, out days, out windows, out sum);
-            dailyInfo = result == 0 ? new DailyInfo { WorkInfo = days[0], WindowWorkInfoList = windows } : null;
+            var series = new List<WindowWorkInfoEx>();
+            var result = ReadWork(dateTime.Date, 1, out days, out windows, out sum, series);
+            dailyInfo = result == 0 ? new DailyInfo { WorkInfo = days[0], WindowWorkInfoList = windows, WindowWorkInfoExList = series } : null;
             return result;
         }
 
@@ -149,9 +150,9 @@ namespace AutoDailyStorage
 
         /// <summary>
         /// start から dayNum 日間のエントリから、1 日 1 件の作業時間情報 (days) とアプリケーションごとの使用時間 (windows)、
-        /// その合計 (sum) を求める。読めたら 0、読めなければ 1
+        /// その合計 (sum) を求め、series があれば時系列のアプリケーション使用状況を加える。読めたら 0、読めなければ 1
         /// </summary>
-        private int ReadWork(DateTime start, int dayNum, out List<WorkInfo> days, out List<WindowWorkInfo> windows, out int sum)
+        private int ReadWork(DateTime start, int dayNum, out List<WorkInfo> days, out List<WindowWorkInfo> windows, out int sum, List<WindowWorkInfoEx> series = null)
         {
             days = new List<WorkInfo>();
             windows = new List<WindowWorkInfo>();
@@ -190,6 +191,22 @@ namespace AutoDailyStorage
                 {
                     windows.Add(new WindowWorkInfo { WindowTitle = names[i], SumOfManipulationTime = Minutes(apps[i]) });
                     sum += windows[i].SumOfManipulationTime;
+                }
+
+                // 時系列: 同じアプリケーションを続けて (次の分までに) 使ったエントリは 1 件にまとめる
+                WindowWorkInfoEx last = null;
+                for (var i = 0; series != null && i < infos.Count; i++)
+                {
+                    var info = infos[i];
+                    if (last != null && last.WindowTitle == info.Name && info.AccessTime.Ticks / TimeSpan.TicksPerMinute - last.EndTime.Ticks / TimeSpan.TicksPerMinute <= 1)
+                    {
+                        last.EndTime = info.AccessTime;
+                    }
+                    else
+                    {
+                        last = new WindowWorkInfoEx { WindowTitle = info.Name, StartTime = info.AccessTime, EndTime = info.AccessTime };
+                        series.Add(last);
+                    }
                 }
                 return 0;
             }

@@ -60,6 +60,52 @@ namespace AutoDaily.Tests
             Assert.StartsWith(Properties.Resources.UiTextMailSubmitFailed, (string)log[1].Message);
         }
 
+        /// <summary>
+        /// With TimeSeriesDisplay the daily report lists the day's uses in time order, one row for each run of one
+        /// application; without it, the totals per application.
+        /// </summary>
+        [Fact]
+        public void TimeSeriesDisplayListsTheDaysApplicationsInTimeOrder()
+        {
+            var storage = new AutoDailyStorage.StorageManager(GlobalParams.SettingFolderPath) { PrinterLogReader = new PrinterLogReader() };
+            var minutes = new[] { 0, 1, 2, 5 };
+            var names = new[] { "表計算", "表計算", "メール", "表計算" };
+            for (var i = 0; i < minutes.Length; i++)
+            {
+                storage.AddSoftOperationInfo(SoftOperationInfo.Create(DateTime.Today.AddHours(9).AddMinutes(minutes[i]), "", names[i], "1.0", "", "", "", "", names[i]));
+            }
+            GlobalSettings.User.DestAddressList[0].Add(new DestAddress { MailAddress = "boss@example.com", SendType = EnumSendType.TO });
+            using (var server = new SmtpServer())
+            {
+                UseSmtp(server.Port);
+                GlobalSettings.User.TimeSeriesDisplay = true;
+                Assert.True(Submit(storage, ""));
+                Assert.Contains("09:00\t09:01\t表計算\n09:02\t09:02\tメール\n09:05\t09:05\t表計算\n", server.Messages().Single().TextBody);
+                GlobalSettings.User.TimeSeriesDisplay = false;
+                Assert.True(Submit(storage, ""));
+                Assert.Contains("表計算\t3" + GenHTML.Properties.Resources.Date_Minute + "\nメール\t1", server.Messages().Last().TextBody);
+            }
+        }
+
+        /// <summary>
+        /// App deletes, at start, the report entries that are the set number of months old, when the setting is on.
+        /// </summary>
+        [Fact]
+        public void ReportDataOlderThanTheSetMonthsIsDeletedWhenTheSettingIsOn()
+        {
+            var storage = new AutoDailyStorage.StorageManager(GlobalParams.SettingFolderPath);
+            foreach (var months in new[] { -8, -2 })
+            {
+                storage.AddSoftOperationInfo(SoftOperationInfo.Create(DateTime.Now.AddMonths(months), "", months + "", "", "", "", "", "", ""));
+            }
+            GlobalSettings.User.DeleteAutomaticallyDailyReport = false;
+            CommonFunc.DeleteOldReportData(storage);
+            Assert.Equal(2, storage.GetSoftOperationInfoList(-1).Count());
+            GlobalSettings.User.DeleteAutomaticallyDailyReport = true;
+            CommonFunc.DeleteOldReportData(storage);
+            Assert.Equal(new[] { "-2" }, storage.GetSoftOperationInfoList(-1).Select(i => i.Name));
+        }
+
         [Fact]
         public void GmailOAuthSelectionSendsThroughGoogleAndWeeklyMayTakeTheDailyRecipients()
         {

@@ -66,15 +66,25 @@ namespace AutoDaily.Tests
 
         /// <summary>
         /// Once the account's licence has ended, a command's answer 8 is kept in the stored settings, where App's
-        /// start-up looks for it.
+        /// start-up looks for it: the Wi-Fi report's answer at start comes before the settings are read.
         /// </summary>
         [Fact]
         public void ALicenceExpiredAnswerIsKeptInTheStoredSettings()
         {
             lock (server.Clients) server.EndedAccounts.Add("acc1");
+            GlobalSettings.User = null;
+            var wifi = new WifiInfo { OperationDateTime = DateTime.Now, Ssid = "office", Bssid = "00:11:22:33:44:55", Authentication = 4, Channel = "36", AuthString = "WPA2-Personal" };
+            var ret = Commands.SendWifiInfo(CommonFunc.GetClientConnectionUrl(), CommonFunc.AccountId, CommonFunc.GetClientKey(), CommonFunc.IsCloud, new[] { wifi }.ToList());
+            Assert.Equal(8, ret);
+            CommonFunc.SetPeriodExpired(ret);
+            GlobalSettings.User = CommonFunc.ReadUserSettings(GlobalSettings.PolicyInfo);
+            string path;
+            Assert.True(TalviRia.CommonFunc.ReadUserSettings(out path).LicensePeriodExpired);
+
+            GlobalSettings.User.LicensePeriodExpired = false;
+            CommonFunc.WriteUserSettings(GlobalSettings.User);
             var message = AdminMessage.Create(43, DateTime.Now, "点検", "本文", false, new DateTime(0), "", "", "admin@example.com");
             message.ConfirmMessage.Execute(message);
-            string path;
             WaitUntil(() => TalviRia.CommonFunc.ReadUserSettings(out path)?.LicensePeriodExpired == true);
             Assert.False(message.MessageConfirmed);
         }

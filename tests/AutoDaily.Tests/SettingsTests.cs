@@ -51,7 +51,8 @@ namespace AutoDaily.Tests
 
         /// <summary>
         /// 009's Apply writes the administrator's settings with SerializeByPassword; the stand-alone client takes
-        /// them in when it reads its settings and saves them, keeping its own [IgnoreImporting] values.
+        /// them in when it reads its settings and saves them, keeping its own [IgnoreImporting] values. A change
+        /// the user saves afterwards stands until 009 applies again.
         /// </summary>
         [Fact]
         public void AdministratorSettingsAreTakenInAndSavedExceptTheIgnoredOnes()
@@ -71,6 +72,14 @@ namespace AutoDaily.Tests
                 Assert.Equal("30", saved.MaxMonochromePrintNum);
                 Assert.Equal("社外秘", saved.ForceWatermarkText);
                 Assert.Equal(5, saved.MonochromePrintNum);
+
+                saved.ForceWatermarkText = "自分";
+                CommonFunc.WriteUserSettings(saved);
+                saved.LastDateTime = System.DateTime.Now;
+                Assert.Equal("自分", CommonFunc.ReadUserSettings(GlobalSettings.PolicyInfo).ForceWatermarkText);
+                admin.LastDateTime = System.DateTime.Now;
+                Assert.True(AutoDailyDevKit.CommonFunc.SerializeByPassword(admin, AutoDailyDevKit.GlobalParams.AdminUserSettingsFilePath));
+                Assert.Equal("社外秘", CommonFunc.ReadUserSettings(GlobalSettings.PolicyInfo).ForceWatermarkText);
             }
             finally
             {
