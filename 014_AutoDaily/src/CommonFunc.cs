@@ -229,12 +229,19 @@ namespace AutoDaily
         public static void DeleteOldReportData(IManagerOperation manager)
         {
             var user = GlobalSettings.User;
-            if (user.DeleteAutomaticallyDailyReport)
+            try
             {
-                foreach (var latest in manager.GetSoftOperationInfoList(1))
+                if (user.DeleteAutomaticallyDailyReport)
                 {
-                    manager.RemoveSoftOperationInfo((latest.AccessTime.Date - DateTime.Today.AddMonths(-user.ElapsedMonthIfDeleteAutomatically)).Days);
+                    foreach (var latest in manager.GetSoftOperationInfoList(1))
+                    {
+                        manager.RemoveSoftOperationInfo((latest.AccessTime.Date - DateTime.Today.AddMonths(-user.ElapsedMonthIfDeleteAutomatically)).Days);
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                AutoDailyLogger.Log.Error("DeleteOldReportData error", ex);
             }
         }
 
