@@ -65,6 +65,20 @@ namespace AutoDaily.Tests
         }
 
         /// <summary>
+        /// Messages not yet confirmed all carry the same empty confirmation time, and the store keeps each of them.
+        /// </summary>
+        [Fact]
+        public void UnconfirmedAdminMessagesAreAllKept()
+        {
+            var store = Singleton<AdminMessageStorageManager>.Instance;
+            store.Start();
+            store.Add(AdminMessage.Create(44, DateTime.Now.AddMinutes(-1), "点検", "再起動してください", false, new DateTime(0), "", "", "admin@example.com"));
+            store.Add(AdminMessage.Create(45, DateTime.Now, "お知らせ", "本文", false, new DateTime(0), "", "", "admin@example.com"));
+
+            Assert.Equal(new[] { 44L, 45L }, new TestWindowVM().AdminMessages.Select(m => m.Id));
+        }
+
+        /// <summary>
         /// Once the account's licence has ended, a command's answer 8 is kept in the stored settings, where App's
         /// start-up looks for it: the Wi-Fi report's answer at start comes before the settings are read.
         /// </summary>

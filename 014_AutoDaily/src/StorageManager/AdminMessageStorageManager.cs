@@ -49,7 +49,7 @@ namespace AutoDaily.StorageManager
                 builder.AppendLine("    , title TEXT");
                 builder.AppendLine("    , message TEXT");
                 builder.AppendLine("    , messageConfirmed INTEGER");
-                builder.AppendLine("    , dateTimeConfirmed DATETIME UNIQUE NOT NULL");
+                builder.AppendLine("    , dateTimeConfirmed DATETIME NOT NULL");
                 builder.AppendLine("    , fileUrl TEXT");
                 builder.AppendLine("    , fileName TEXT");
                 builder.AppendLine("    , sender TEXT");
