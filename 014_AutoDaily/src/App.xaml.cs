@@ -1374,7 +1374,8 @@ namespace AutoDaily
                         {
                             if (line.Contains("-------- WHITE LIST DUMP --------"))
                             {
-                                lastUselogSetting.WhiteList.Clear();
+                                // A new list, as the previous dump's settings keep theirs.
+                                lastUselogSetting.WhiteList = new List<FltWhiteListInfo>();
 
                                 // The dump timestamp is whatever remains of the line after
                                 // removing the header suffix. DateTime.Parse throws if anything
