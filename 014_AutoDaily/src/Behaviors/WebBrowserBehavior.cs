@@ -66,6 +66,10 @@ namespace AutoDaily.Behaviors
             {
                 AutoDailyLogger.Log.Error(ex.ToString());
             }
+            catch (UriFormatException ex)
+            {
+                AutoDailyLogger.Log.Error(ex.ToString());
+            }
         }
 
         private static void ScriptErrorsSuppressedChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
@@ -115,8 +119,17 @@ namespace AutoDaily.Behaviors
                 (target, e) => webBrowser.GoForward(),
                 (target, e) => e.CanExecute = webBrowser.IsLoaded && webBrowser.CanGoForward));
 
-            webBrowser.Source = String.IsNullOrEmpty(BindableSource) ? null : new Uri(BindableSource);
+            try
+            {
+                webBrowser.Source = String.IsNullOrEmpty(BindableSource) ? null : new Uri(BindableSource);
+            }
+            catch (UriFormatException ex)
+            {
+                AutoDailyLogger.Log.Error(ex.ToString());
+            }
             ScriptErrorsSuppress(webBrowser, ScriptErrorsSuppressed);
+            // The COM browser exists only once the control is loaded, so the current value is applied again then.
+            webBrowser.Loaded += (sender, e) => ScriptErrorsSuppress(webBrowser, ScriptErrorsSuppressed);
         }
 
         protected override void OnDetaching()
