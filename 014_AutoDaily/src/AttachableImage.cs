@@ -33,9 +33,10 @@ namespace AutoDaily
 			//If we didn't find the child image, we've attached to an element that doesn't have one
 			if (imgUIElementInstance == null)
 			{
-				// The handler is added on every change made before the image exists and is never
-				// removed, so each later Loaded reapplies the value captured here.
-				element.Loaded += (sender, e2) =>
+				// The handler is added on every change made before the image exists, and removes
+				// itself once it has found the image.
+				RoutedEventHandler onLoaded = null;
+				onLoaded = (sender, e2) =>
 				{
 					//Try to find it again when the element goes through a layout cycle
 					imgUIElementInstance = ViewHelper.GetChildren<AttachableImage>(d).FirstOrDefault();
@@ -44,10 +45,12 @@ namespace AutoDaily
 						return;
 					}
 
-					// Uses the value from this change, not the current property value, so an older
-					// handler can overwrite a newer source on Loaded.
-					imgUIElementInstance.Source = (ImageSource)e.NewValue;
+					element.Loaded -= onLoaded;
+					// Uses the current property value, so a change made since this handler was
+					// added is not undone.
+					imgUIElementInstance.Source = GetImageSource(element);
 				};
+				element.Loaded += onLoaded;
 
 				return;
 			}
