@@ -37,7 +37,7 @@ namespace AutoDaily.Tests
             var vm = new MailHistoryVM();
             Assert.Equal(2, vm.ItemInfos.Count);
 
-            Assert.Equal(new[] { "処理日時,種類,メッセージ", "2024/06/10 18:00:00,日報,送信しました", "2024/06/15 18:00:00,週報,失敗, (-2)" }, Export(vm.CsvExport));
+            Assert.Equal(new[] { "処理日時,種類,メッセージ", "2024/06/10 18:00:00,日報,\"送信しました\"", "2024/06/15 18:00:00,週報,\"失敗, (-2)\"" }, Export(vm.CsvExport));
 
             vm.DeleteAllLog(new ConfirmationMessage { Response = false });
             Assert.True(File.Exists(GlobalParams.MailLogFilePath));

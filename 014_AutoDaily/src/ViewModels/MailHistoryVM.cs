@@ -56,13 +56,12 @@ namespace AutoDaily.ViewModels
                     {
                         sw.WriteLine(String.Join(",", GlobalParams.MAIL_LOG_TITLE_ARRAY));
 
-                        // Fields are joined with bare commas, so a message containing a comma or
-                        // line break shifts the columns.
+                        // The message is quoted, with its quotes doubled, as it may hold commas.
                         foreach (dynamic info in this.ItemInfos)
                         {
                             // The report type is used as an index into the title array, so every
                             // enum value needs an entry there.
-                            sw.WriteLine($"{info.SendDateTime},{GlobalParams.REPORT_TYPE_ARRAY[(int)info.ReportType]},{info.Message}");
+                            sw.WriteLine($"{info.SendDateTime},{GlobalParams.REPORT_TYPE_ARRAY[(int)info.ReportType]},\"{info.Message.Replace("\"", "\"\"")}\"");
                         }
                     }
                 }

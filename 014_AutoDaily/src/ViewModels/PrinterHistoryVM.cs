@@ -119,12 +119,12 @@ namespace AutoDaily.ViewModels
                             // タイトル行を記載
                             sw.WriteLine(string.Join(",", GlobalParams.PRINTER_LOG_TITLE_ARRAY));
                             // Each item is used as dynamic, so the fields below resolve at run
-                            // time. The text fields are wrapped in quotes, but quotes inside them
-                            // are written unchanged.
+                            // time. The text fields are wrapped in quotes, and quotes inside them
+                            // are doubled.
                             foreach (dynamic iteminfo in ItemInfos)
                             {
                                 // 各行を記載
-                                sw.WriteLine($"{iteminfo.PrintDateTime},\"{iteminfo.DocumentName}\",{iteminfo.PageNum},{(iteminfo.Watermark == true ? Properties.Resources.UiTextEnable : Properties.Resources.UiTextDisable)},\"{iteminfo.PrinterName}\",\"{iteminfo.PaperSize}\",{(iteminfo.ColorPrint == true ? Properties.Resources.UiTextColor : Properties.Resources.UiTextMonochrome)},{(iteminfo.BothSidePrint == true ? Properties.Resources.UiTextDuplex : Properties.Resources.UiTextSingleSide)},\"{iteminfo.AppName}\"");
+                                sw.WriteLine($"{iteminfo.PrintDateTime},\"{iteminfo.DocumentName?.Replace("\"", "\"\"")}\",{iteminfo.PageNum},{(iteminfo.Watermark == true ? Properties.Resources.UiTextEnable : Properties.Resources.UiTextDisable)},\"{iteminfo.PrinterName?.Replace("\"", "\"\"")}\",\"{iteminfo.PaperSize?.Replace("\"", "\"\"")}\",{(iteminfo.ColorPrint == true ? Properties.Resources.UiTextColor : Properties.Resources.UiTextMonochrome)},{(iteminfo.BothSidePrint == true ? Properties.Resources.UiTextDuplex : Properties.Resources.UiTextSingleSide)},\"{iteminfo.AppName?.Replace("\"", "\"\"")}\"");
                             }
                         }
                     }
