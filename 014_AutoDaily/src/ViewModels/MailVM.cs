@@ -315,13 +315,16 @@ namespace AutoDaily.ViewModels
             { // GG API はアカウント情報を手入力しない (逆にさせない)
                 return;
             }
-            // Each assignment goes through the property setter, which writes the value straight
-            // back into the same entry. Loading a provider therefore also trims its stored
-            // strings.
+            // Each assignment but the port's goes through the property setter, which writes the
+            // value straight back into the same entry. Loading a provider therefore also trims its
+            // stored strings.
             UserName = ((ConfigurableUserSettings)GlobalSettings.User).SmtpInfoList[(int)settingType].UserName;
             MailAddress = ((ConfigurableUserSettings)GlobalSettings.User).SmtpInfoList[(int)settingType].MailAddress;
             SmtpServerAddress = ((ConfigurableUserSettings)GlobalSettings.User).SmtpInfoList[(int)settingType].SmtpServerAddress;
-            SmtpPortAddress = ((ConfigurableUserSettings)GlobalSettings.User).SmtpInfoList[(int)settingType].SmtpPortAddress;
+            // The port alone is set past its setter, whose check would keep the previous provider's
+            // port when this one's is empty or not a port.
+            smtpPortAddress = ((ConfigurableUserSettings)GlobalSettings.User).SmtpInfoList[(int)settingType].SmtpPortAddress;
+            base.RaisePropertyChanged("SmtpPortAddress");
             AuthUserAddress = ((ConfigurableUserSettings)GlobalSettings.User).SmtpInfoList[(int)settingType].AuthUserAddress;
             AuthUserPassword = ((ConfigurableUserSettings)GlobalSettings.User).SmtpInfoList[(int)settingType].AuthUserPassword;
             SmtpOverSslSelectedIndex = ((ConfigurableUserSettings)GlobalSettings.User).SmtpInfoList[(int)settingType].SmtpOverSslSelectedIndex;
