@@ -364,9 +364,12 @@ namespace PseudoInstaller
             ServiceController sc_devctl = new ServiceController(CALVETO_DEVCTL_SERVICE);
             ServiceController sc_fltdrv = new ServiceController(CALVETO_FLTDRV_SERVICE);
             // devctl must stop before usbflt; stopping the driver while devctl still runs is the
-            // blue screen case described beside the service names.
-            WaitForStopService(sc_devctl);
-            WaitForStopService(sc_fltdrv);
+            // blue screen case described beside the service names, so usbflt is stopped only once
+            // devctl has stopped.
+            if (WaitForStopService(sc_devctl))
+            {
+                WaitForStopService(sc_fltdrv);
+            }
 
             // 再起動処理(サービス起動)
             WaitForStartService(sc_fltdrv);
@@ -478,9 +481,12 @@ namespace PseudoInstaller
 
             try
             {
-                sc.Stop();
-                // Stop throws if the service is already stopped, so this returns false in that
-                // case as well.
+                // Stop throws if the service is already stopped, so it is called only for a
+                // service that is not stopped; an already stopped service counts as stopped.
+                if (sc.Status != ServiceControllerStatus.Stopped)
+                {
+                    sc.Stop();
+                }
                 sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMinutes(1.0));
                 log.Info($"Stopping service {sc.ServiceName} OK.");
             }
