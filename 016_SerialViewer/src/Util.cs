@@ -15,18 +15,25 @@ namespace SerialViewer
         public static extern bool GetUserName(string name, ref int length);
 
         [DllImport("usblib.dll", CharSet = CharSet.Auto, SetLastError = true)]
-        public static extern String UsbLibGetSerialNumber(int nDrive);
+        public static extern IntPtr UsbLibGetSerialNumber(int nDrive);
 
         [DllImport("usblib.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern void UsbLibFreeMemory(IntPtr pMemory);
 
         /// <summary>
         /// nDrive is passed through unchanged; ReloadDeviceList passes a drive letter's character
-        /// code, e.g. 'E' arrives as 69.
+        /// code, e.g. 'E' arrives as 69. The returned buffer belongs to usblib.dll, so it is
+        /// copied into a string and then freed with UsbLibFreeMemory.
         /// </summary>
         public static string GetUsbSerialNumber(int nDrive)
         {
-            return UsbLibGetSerialNumber(nDrive);
+            IntPtr pSerialNumber = UsbLibGetSerialNumber(nDrive);
+            string serialNumber = Marshal.PtrToStringAuto(pSerialNumber);
+            if (pSerialNumber != IntPtr.Zero)
+            {
+                UsbLibFreeMemory(pSerialNumber);
+            }
+            return serialNumber;
         }
 
         /// <summary>
@@ -80,8 +87,11 @@ namespace SerialViewer
                 process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.UseShellExecute = false;
                 process.Start();
+                // 出力がパイプのバッファを超えると子プロセスが書込みで止まるため、終了を待つ前に読み切る
+                string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-                var lines = process.StandardOutput.ReadToEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                process.Dispose();
+                var lines = output.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 //最後の行はコマンドの結果ではないため、削除する
                 lines.RemoveAt(lines.Count - 1);
 
