@@ -57,6 +57,24 @@ namespace ServerSetting.Properties {
         }
         
         /// <summary>
+        ///   インストーラーの起動に失敗しました。 と一致するローカライズされた文字列を検索します。
+        /// </summary>
+        public static string MsgFailedToLaunchInstaller {
+            get {
+                return ResourceManager.GetString("MsgFailedToLaunchInstaller", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   設定の書き込みに失敗しました。 と一致するローカライズされた文字列を検索します。
+        /// </summary>
+        public static string MsgFailedToWriteToReg {
+            get {
+                return ResourceManager.GetString("MsgFailedToWriteToReg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   インストール報告データの作成に失敗しました。と一致するローカライズされた文字列を検索します。
         /// </summary>
         public static string MsgFailToCreateInstallReport {

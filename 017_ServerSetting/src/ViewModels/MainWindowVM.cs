@@ -254,8 +254,8 @@ namespace ServerSetting.ViewModels
 
 		/// <summary>
 		/// Checks the input, saves it to the registry and runs the installer while a splash dialog
-		/// is shown, then maps any detail error to a message. The window closes only when
-		/// detailError stays 0.
+		/// is shown, then maps any detail error to a message. The window closes only when the
+		/// settings were written, the installer was started and detailError stays 0.
 		/// </summary>
 		public void OK()
 		{
@@ -286,6 +286,9 @@ namespace ServerSetting.ViewModels
 			// Written inside the splash action and read after ShowDialog returns, so the lambda
 			// must capture this local rather than a copy.
 			int detailError = 0;
+			// Set inside the splash action when the settings cannot be written or the installer
+			// cannot be started, and shown after ShowDialog returns.
+			string failedMessage = null;
 			// Defaults stand for "no proxy"; port 80 is kept whenever manual mode is off.
 			var settings = new ProxySettings(false, "", 80, false, "", "");
 			var dialog = new ProcessingSplash("processing...", new Action(() =>
@@ -304,8 +307,8 @@ namespace ServerSetting.ViewModels
                     settings.ProxyUser = ProxyUser;
                     settings.ProxyPassword = ProxyPassword;
                 }
-				// If the registry write fails, the installer is not started and detailError stays
-				// 0, so the window still closes without a message.
+				// If the registry write fails, the installer is not started and failedMessage tells
+				// the user, so the window stays open.
 				if (CommonFunc.WriteToReg(HostAddress, Port, AccountId, AppName, ConnectBySsl, settings))
 				{
 					string args = "/Installing";
@@ -324,13 +327,22 @@ namespace ServerSetting.ViewModels
 							else if (returnCode == 100)
 								Environment.ExitCode = 100;
 						}
+						else
+						{
+							failedMessage = Resources.MsgFailedToLaunchInstaller;
+						}
 					}
 					catch (Exception exception)
 					{
-                        // Exceptions are only logged, so the splash still completes and OK goes on
-                        // to check detailError.
+                        // Exceptions are logged and set failedMessage, so the splash still completes
+                        // and OK shows the message instead of closing the window.
                         ServerSettingLogger.Log.Error("OK method error", exception);
+						failedMessage = Resources.MsgFailedToLaunchInstaller;
 					}
+				}
+				else
+				{
+					failedMessage = Resources.MsgFailedToWriteToReg;
 				}
 			}))
 			{
@@ -339,6 +351,12 @@ namespace ServerSetting.ViewModels
 			dialog.ShowDialog();
 			var complete = dialog.complete;
 			dialog.Close();
+
+			if (failedMessage != null)
+			{
+				MessageBox.Show(failedMessage, AutoDailyDevKit.GlobalParams.ProductName);
+				return;
+			}
 
 			// Negative codes come from the client side and positive ones from the server's reply.
 			// Codes not listed leave msg empty, so an empty message box is shown.
