@@ -1,5 +1,6 @@
 using AutoDailyDevKit;
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -66,6 +67,8 @@ namespace CALVETO.Service.Monitor
         readonly int PERIOD = 60 * 1000;
 
         Timer timer;
+        // 1 while a pass runs; a tick that finds it set is skipped
+        int running = 0;
         public ManualResetEvent myEvent = null;
         readonly bool debugMode;
 
@@ -89,7 +92,7 @@ namespace CALVETO.Service.Monitor
             WriteEntry("OnStart() Start");
 
             // The first check runs one minute after start, then every minute. Callbacks run on
-            // thread-pool threads, so a slow pass can overlap the next one.
+            // thread-pool threads; a tick that comes while a slow pass still runs is skipped.
             timer = new Timer(
                 new TimerCallback(OnTimer), null, DUE_TIME, PERIOD);
 
@@ -143,6 +146,10 @@ namespace CALVETO.Service.Monitor
         private void OnTimer(object state)
         {
             WriteEntry("OnTimer() Start");
+            if (Interlocked.Exchange(ref running, 1) == 1)
+            {
+                return;
+            }
             // The event is cleared for the length of one pass so OnStop can wait until the pass
             // finishes. An exception thrown before Set leaves it cleared, and OnStop then times
             // out.
@@ -180,7 +187,12 @@ namespace CALVETO.Service.Monitor
                 catch (InvalidOperationException ex)
                 {
                     EventLog.WriteEntry($"InvalidOperationException {ex.Message}");
-                    values.ReInstallFunc();
+                    // A service that exists but fails to start throws here too; only one the
+                    // service control manager does not know (ERROR_SERVICE_DOES_NOT_EXIST) is rebuilt.
+                    if ((ex.InnerException as Win32Exception)?.NativeErrorCode == 1060)
+                    {
+                        values.ReInstallFunc();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -188,6 +200,7 @@ namespace CALVETO.Service.Monitor
                 }
             }
 
+            running = 0;
             myEvent.Set();
             WriteEntry("OnTimer() End");
         }
@@ -233,6 +246,8 @@ namespace CALVETO.Service.Monitor
             }
             catch (Exception)
             {
+                // A failed query does not show the driver missing, so nothing is reinstalled this pass
+                return;
             }
 
             if (!usbflt)
