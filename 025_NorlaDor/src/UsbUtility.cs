@@ -74,7 +74,7 @@ namespace NorlaDor
 
         /// <summary>
         /// Lists every USBSTOR device with devcon, removes each disk or floppy instance, and
-        /// reports through removedOnRebootExist whether the text "Removed on reboot" appeared.
+        /// reports through removedOnRebootExist whether a Remove printed "Removed on reboot".
         /// </summary>
         public static void RemoveAllUsbStorage(string devconPath, out bool removedOnRebootExist)
         {
@@ -91,19 +91,20 @@ namespace NorlaDor
             // lazy match stops at the first colon, so each line yields one ID.
             var matches = Regex.Matches(outputs, @"(USBSTOR\\(DISK|SFLOPPY)&.*?):",
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var removeOutputs = "";
             foreach (Match m in matches)
             {
                 // The leading '@' makes devcon treat the argument as an instance ID rather than a
                 // hardware ID pattern, so only the matched device is removed.
                 ExecuteDevCon(devconPath, $"Remove \"@{m.Groups[1].Value.Trim()}\"", o =>
                 {
+                    removeOutputs += o;
                     Message?.Invoke(o.Trim());
                 });
             }
 
-            // Scans the findall output captured earlier, not the output of the Remove calls, which
-            // only goes to Message.
-            removedOnRebootExist = Regex.IsMatch(outputs, "Removed on reboot",
+            // devcon prints "Removed on reboot" in the output of Remove, not in the findall listing.
+            removedOnRebootExist = Regex.IsMatch(removeOutputs, "Removed on reboot",
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             Message?.Invoke("---------------------------");
