@@ -556,6 +556,10 @@ namespace NorlaDor
                             break;
                         }
                     }
+                    if (result)
+                    {
+                        break;
+                    }
                 }
             }
             catch (Exception ex)
@@ -662,7 +666,7 @@ namespace NorlaDor
         {
             try
             {
-                var process = new Process
+                using (var process = new Process
                 {
                     StartInfo = {
                         FileName = Environment.GetEnvironmentVariable("ComSpec"),
@@ -672,10 +676,14 @@ namespace NorlaDor
                         CreateNoWindow = true,
                         Arguments = arguments
                     }
-                };
-                process.Start();
-                // Waits at most five seconds; the process is not killed if it runs longer.
-                process.WaitForExit(5000);
+                })
+                {
+                    process.Start();
+                    // The output is read in the background so that a full pipe cannot block the child.
+                    process.BeginOutputReadLine();
+                    // Waits at most five seconds; the process is not killed if it runs longer.
+                    process.WaitForExit(5000);
+                }
             }
             catch (Exception ex)
             {
@@ -894,10 +902,10 @@ namespace NorlaDor
             catch (Exception ex)
             {
                 Message?.Invoke("EnableUsbDriveReadOnly error: " + ex.ToString());
+                return false;
             }
 
-            // Returns true once diskpart was attempted, even if starting it threw. Only the checks
-            // above give false.
+            // Returns true once diskpart was started and given the commands.
             return true;
         }
         
