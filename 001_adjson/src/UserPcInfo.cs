@@ -28,9 +28,9 @@ namespace adjson
 
 		public static string getWorkgroup(){
 			// WMI object path keyed by the local machine name; the property read binds it to that
-			// one computer.
+			// one computer. A machine joined to a domain has no workgroup (null), which gives "".
 			ManagementObject mbs = new ManagementObject(string.Format("Win32_ComputerSystem.Name='{0}'", Environment.MachineName));
-			return mbs["Workgroup"].ToString();
+			return Convert.ToString(mbs["Workgroup"]);
 		}
 
 		public static string getMemsize(){
