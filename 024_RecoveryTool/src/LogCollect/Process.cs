@@ -247,13 +247,15 @@ namespace RecoveryTool.LogCollect
                     Uri uri = new Uri(Constants.Application.LogCollectUploadUrl());
                     // .Result blocks the thread. This is acceptable only because the method runs
                     // on the background worker, not the UI thread.
-                    HttpResponseMessage response = Http.Client.PostAsync(uri, formData).Result;
-                    // Only 200 counts as success. Redirects are not followed by the client, so a
-                    // 3xx response is also treated as a failure here.
-                    if (response.StatusCode != HttpStatusCode.OK)
+                    using (HttpResponseMessage response = Http.Client.PostAsync(uri, formData).Result)
                     {
-                        logger.Error(string.Format("File upload process is complete. http response status [{0}]", (int)response.StatusCode));
-                        throw new RecoveryToolException(String.Format(Properties.Resources.LogCollectErrorUpload, (int)response.StatusCode));
+                        // Only 200 counts as success. Redirects are not followed by the client, so a
+                        // 3xx response is also treated as a failure here.
+                        if (response.StatusCode != HttpStatusCode.OK)
+                        {
+                            logger.Error(string.Format("File upload process is complete. http response status [{0}]", (int)response.StatusCode));
+                            throw new RecoveryToolException(String.Format(Properties.Resources.LogCollectErrorUpload, (int)response.StatusCode));
+                        }
                     }
                 }// End of using
             }
