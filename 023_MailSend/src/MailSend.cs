@@ -1656,13 +1656,16 @@ namespace MailSend
                 if (reauthorize)
                     logging("ユーザ操作待機中 (最大2分間待機します)");
 
+                // 2分経過したら認証処理を取り消す
+                var cancellation = new System.Threading.CancellationTokenSource();
+
                 // NOTE: Invoke()だと認証画面OpenでFreezeしてしまう
                 var t = new System.Threading.Thread(() =>
                 {
                     try
                     {
                         // 認証処理実行(キャッシュファイルを参照しトークンが有効なら認証スキップ、ダメならブラウザ認証を促す)
-                        googleOAuthCredential = GoogleWebAuthorizationBroker.AuthorizeAsync(clientSecrets: clientSecrets, scopes: GMAIL_OAUTH_SCOPE, user: GMAIL_OAUTH_USER, taskCancellationToken: System.Threading.CancellationToken.None, dataStore: GMAIL_OAUTH_CASH_FILE).Result;
+                        googleOAuthCredential = GoogleWebAuthorizationBroker.AuthorizeAsync(clientSecrets: clientSecrets, scopes: GMAIL_OAUTH_SCOPE, user: GMAIL_OAUTH_USER, taskCancellationToken: cancellation.Token, dataStore: GMAIL_OAUTH_CASH_FILE).Result;
                     }
                     catch (Exception ex)
                     {
@@ -1678,11 +1681,12 @@ namespace MailSend
                 t.IsBackground = false;
 
                 t.Start();
-                // After two minutes the call returns ERR, but the thread keeps running. A late
-                // success can still set googleOAuthCredential later.
+                // After two minutes the sign-in is cancelled, which ends the thread, and the call
+                // returns ERR.
                 if (t.Join(GMAIL_OAUTH_WAIT_MIL_SEC) == false)
                 {
                     // 認証操作なく2分経過した場合の処理
+                    cancellation.Cancel();
                     logging("ユーザ操作待機タイムオーバー");
                     hasError = true;
                 }
