@@ -74,7 +74,7 @@ namespace NorlaDor
 
         /// <summary>
         /// Lists every USBSTOR device with devcon, removes each disk or floppy instance, and
-        /// reports through removedOnRebootExist whether the text "Removed on reboot" appeared.
+        /// reports through removedOnRebootExist whether a Remove printed "Removed on reboot".
         /// </summary>
         public static void RemoveAllUsbStorage(string devconPath, out bool removedOnRebootExist)
         {
@@ -91,19 +91,20 @@ namespace NorlaDor
             // lazy match stops at the first colon, so each line yields one ID.
             var matches = Regex.Matches(outputs, @"(USBSTOR\\(DISK|SFLOPPY)&.*?):",
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var removeOutputs = "";
             foreach (Match m in matches)
             {
                 // The leading '@' makes devcon treat the argument as an instance ID rather than a
                 // hardware ID pattern, so only the matched device is removed.
                 ExecuteDevCon(devconPath, $"Remove \"@{m.Groups[1].Value.Trim()}\"", o =>
                 {
+                    removeOutputs += o;
                     Message?.Invoke(o.Trim());
                 });
             }
 
-            // Scans the findall output captured earlier, not the output of the Remove calls, which
-            // only goes to Message.
-            removedOnRebootExist = Regex.IsMatch(outputs, "Removed on reboot",
+            // devcon prints "Removed on reboot" in the output of Remove, not in the findall listing.
+            removedOnRebootExist = Regex.IsMatch(removeOutputs, "Removed on reboot",
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             Message?.Invoke("---------------------------");
@@ -555,6 +556,10 @@ namespace NorlaDor
                             break;
                         }
                     }
+                    if (result)
+                    {
+                        break;
+                    }
                 }
             }
             catch (Exception ex)
@@ -661,7 +666,7 @@ namespace NorlaDor
         {
             try
             {
-                var process = new Process
+                using (var process = new Process
                 {
                     StartInfo = {
                         FileName = Environment.GetEnvironmentVariable("ComSpec"),
@@ -671,10 +676,14 @@ namespace NorlaDor
                         CreateNoWindow = true,
                         Arguments = arguments
                     }
-                };
-                process.Start();
-                // Waits at most five seconds; the process is not killed if it runs longer.
-                process.WaitForExit(5000);
+                })
+                {
+                    process.Start();
+                    // The output is read in the background so that a full pipe cannot block the child.
+                    process.BeginOutputReadLine();
+                    // Waits at most five seconds; the process is not killed if it runs longer.
+                    process.WaitForExit(5000);
+                }
             }
             catch (Exception ex)
             {
@@ -893,10 +902,10 @@ namespace NorlaDor
             catch (Exception ex)
             {
                 Message?.Invoke("EnableUsbDriveReadOnly error: " + ex.ToString());
+                return false;
             }
 
-            // Returns true once diskpart was attempted, even if starting it threw. Only the checks
-            // above give false.
+            // Returns true once diskpart was started and given the commands.
             return true;
         }
         
