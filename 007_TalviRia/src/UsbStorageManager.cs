@@ -157,9 +157,10 @@ namespace TalviRia
 						}
 					}
 					catch (Exception ex) {
-						// Failures are reported through Message and are not rethrown, so the
-						// caller gets no exception when the batch fails.
+						// Failures are reported through Message and rethrown, so the caller
+						// learns that the batch was not stored, as with Add.
 						Message?.Invoke(@"AddAll error: " + ex.ToString());
+						throw;
 					}
 				}
 			}
@@ -252,6 +253,10 @@ namespace TalviRia
 
 					int cntMax = 0;
 					foreach (var path in paths) {
+						// Once the limit is reached no later file is read, so its day's rows are
+						// not cleared either.
+						if (0 < maxItemNum && cntMax >= maxItemNum) break;
+
 						try {
 							var fileNameWithoutExt = Path.GetFileName(path).Replace(".dat", "");
 							var date = DateTime.ParseExact(fileNameWithoutExt, "yyyyMMdd", null);

@@ -99,6 +99,25 @@ namespace Monitors.Tests
         }
 
         [Fact]
+        public void UsbReadWithALimitKeepsTheRowsOfTheDaysItDoesNotReach()
+        {
+            var first = new DateTime(2001, 2, 1);
+            var store = NorlaDor.Singleton<TalviRia.StorageManager.UsbStorageManager>.Instance;
+            store.Start();
+            store.Add(new UsbOperationInfo { OperationDateTime = first.AddDays(1).AddHours(9) });
+            Directory.CreateDirectory(GlobalParams.UsbOperationFolderPath);
+            foreach (var day in new[] { first, first, first.AddDays(1) })
+            {
+                File.AppendAllText(Path.Combine(GlobalParams.UsbOperationFolderPath, day.ToString("yyyyMMdd") + ".dat"), day.AddHours(10).ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + ",1,E:,,,Vendor,Stick,SN1,USB Stick\n");
+            }
+            int read = 0;
+            store.Read(new DateTime(0), new DateTime(0), 1, (IEnumerable<UsbOperationInfo> infos) => { read += infos.Count(); return false; });
+            Directory.Delete(GlobalParams.UsbOperationFolderPath, true);
+            Assert.Equal(1, read);
+            Assert.Contains(first.AddDays(1).AddHours(9), Times<UsbOperationInfo>());
+        }
+
+        [Fact]
         public void PersonalInformationScanFindsEachFile()
         {
             var folder = Path.Combine(Host.Root, "scan");
