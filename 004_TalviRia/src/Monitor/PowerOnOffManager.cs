@@ -207,9 +207,12 @@ namespace TalviRia.Monitor
                     );
                 }
 
+                t_Record.Dispose();
+
                 // Throttles the read loop according to the current priority.
                 this.monitoringPriority.Wait();
             }
+            t_EventReader.Dispose();
 
 
             t_FilteredInfos = t_FilteredInfos
@@ -275,8 +278,11 @@ namespace TalviRia.Monitor
                             );
                         }
 
+                        t_Record.Dispose();
+
                         this.monitoringPriority.Wait();
                     }
+                    t_TempEventReader.Dispose();
 
 
                     t_AllInfos = t_AllInfos
@@ -344,8 +350,10 @@ namespace TalviRia.Monitor
 
         public void Stop()
         {
-            // When the policy is off, Start never created a timer, so there is nothing to stop.
-            if( !this.IsSetupMonitoring() )
+            // When no timer runs and the policy is off, Start never created one, so there is
+            // nothing to stop; a timer that runs is stopped even when the policy was turned off
+            // after Start.
+            if( this.timer == null && !this.IsSetupMonitoring() )
             {
                 return;
             }
