@@ -136,12 +136,15 @@ namespace TalviRia.Monitor
             {
                 Message?.Invoke(ecp.Message);
                 // A ping that cannot even be sent is recorded as state 2, the same value as an
-                // unreachable server.
-                Detected(new RunningStateInfo()
+                // unreachable server. After Stop (which also drops mainPing) nothing is recorded.
+                if (!aborted)
                 {
-                    OperationDateTime = DateTime.Now,
-                    State = 2
-                });
+                    Detected(new RunningStateInfo()
+                    {
+                        OperationDateTime = DateTime.Now,
+                        State = 2
+                    });
+                }
             }
             // Performance logging has its own try so a logging failure never hides or replaces the
             // ping result.
