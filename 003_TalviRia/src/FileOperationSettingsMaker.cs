@@ -40,8 +40,10 @@ namespace TalviRia
             if (policyInfo.s0167 != null)
             {
                 // On 64-bit Windows "%ProgramFiles%" is dropped from the list, and on 32-bit the
-                // two other Program Files variables are dropped, before expansion.
+                // two other Program Files variables are dropped, after trimming and before
+                // expansion.
                 excludeList = policyInfo.s0167
+                    .Select(i => i?.Trim())
                     .Except(Environment.Is64BitOperatingSystem ? new string[] { "%ProgramFiles%" } : new string[] { "%ProgramFiles(x86)%","%ProgramW6432%" }, StringComparer.OrdinalIgnoreCase)
                     .Select(i =>
                     {
