@@ -154,6 +154,8 @@ PartCreationPolicy(CreationPolicy.Shared)]
             {
                 try
                 {
+                    // The counter of an earlier Start is released before it is replaced.
+                    TotalCpuMonitor?.Dispose();
                     TotalCpuMonitor = new PerformanceCounter();
                     TotalCpuMonitor.CategoryName = PROCESSOR;
                     TotalCpuMonitor.CounterName = PROCESS_CPU;
@@ -171,6 +173,14 @@ PartCreationPolicy(CreationPolicy.Shared)]
                         getTotalCpu.Abort();
                         Message?.Invoke("GetTotalUseCpuがタイムアウトしました。");
                     }
+
+                    // The baselines of an earlier run are dropped, so the first sample after a
+                    // restart does not add the CPU time and traffic of the stopped time.
+                    StartTotalProcTime.Clear();
+                    OldTotalProcTime.Clear();
+                    LastMonitorTime.Clear();
+                    NetworkRcevLastMonitor.Clear();
+                    NetworkSendLastMonitor.Clear();
 
                     // Clearing before the thread starts sets LastFetchTime to now, so the first
                     // fetch's rate denominator begins here.
@@ -231,7 +241,11 @@ PartCreationPolicy(CreationPolicy.Shared)]
                                 // values, so if GetProcessById throws (the process exited between
                                 // the WMI enumeration and this call) the catch logs the previous
                                 // process's ID and name.
-                                p = Process.GetProcessById(Convert.ToInt32(mo.GetPropertyValue("ProcessId")));
+                                // The previous process's object is released once the next one is
+                                // taken, so the catch can still log its name.
+                                Process process = Process.GetProcessById(Convert.ToInt32(mo.GetPropertyValue("ProcessId")));
+                                p?.Dispose();
+                                p = process;
                                 DictionaryKey = p.Id;
                                 if (!this.StartTotalProcTime.ContainsKey(DictionaryKey))
                                 {
@@ -776,8 +790,9 @@ PartCreationPolicy(CreationPolicy.Shared)]
 
         /// <summary>
         /// Callers must hold measureLock or run before the sampling thread starts, because the
-        /// sampling thread writes these dictionaries. Network baselines are kept on purpose so the
-        /// next period continues from the last reading.
+        /// sampling thread writes these dictionaries. Network baselines, and the CPU baselines of
+        /// the processes read in the last sample, are kept on purpose so the next period continues
+        /// from the last reading; Start drops them.
         /// </summary>
         private void MeasureInfoClear()
         {
@@ -787,14 +802,20 @@ PartCreationPolicy(CreationPolicy.Shared)]
             // @の計測回数のクリア
             MeasureCountBetweenInterval = 0;
 
-            // プロセスの開始時点のCPU時間
-            StartTotalProcTime.Clear();
-
-            // プロセスの前回➀の時点のCPU時間
-            OldTotalProcTime.Clear();
-
-            // プロセスの前回➀の時間
-            LastMonitorTime.Clear();
+            // プロセスの開始時点のCPU時間・前回➀の時点のCPU時間・前回➀の時間
+            // Kept for the processes read in the last sample, so the next period's first sample
+            // adds the CPU used since that reading, as the rate divides by the whole span between
+            // fetches; dropped for the others, so a process ID given to a new process starts afresh.
+            DateTime lastSampleTime = LastMonitorTime.Count == 0 ? new DateTime(0) : LastMonitorTime.Values.Max();
+            foreach (var key in StartTotalProcTime.Keys.ToList())
+            {
+                if (!LastMonitorTime.ContainsKey(key) || LastMonitorTime[key] != lastSampleTime)
+                {
+                    StartTotalProcTime.Remove(key);
+                    OldTotalProcTime.Remove(key);
+                    LastMonitorTime.Remove(key);
+                }
+            }
 
             // プロセスの@計測期間の秒数
             MeasurementTimeBetweenInterval.Clear();
