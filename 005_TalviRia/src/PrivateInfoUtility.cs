@@ -33,19 +33,21 @@ namespace TalviRia
             outputs = "";
             try
             {
-                var prockess = new Process();
-                prockess.StartInfo.FileName = path;
-                prockess.StartInfo.UseShellExecute = false;
-                prockess.StartInfo.RedirectStandardOutput = true;
-                prockess.StartInfo.RedirectStandardInput = false;
-                prockess.StartInfo.CreateNoWindow = true;
-                prockess.StartInfo.Arguments = arg;
-                prockess.Start();
-
-                waitForExit = prockess.WaitForExit(timeout < 0 ? 5000 : timeout * 1000);
-                if (waitForExit)
+                using (var prockess = new Process())
                 {
-                    outputs = prockess.StandardOutput.ReadToEnd();
+                    prockess.StartInfo.FileName = path;
+                    prockess.StartInfo.UseShellExecute = false;
+                    prockess.StartInfo.RedirectStandardOutput = true;
+                    prockess.StartInfo.RedirectStandardInput = false;
+                    prockess.StartInfo.CreateNoWindow = true;
+                    prockess.StartInfo.Arguments = arg;
+                    prockess.Start();
+
+                    waitForExit = prockess.WaitForExit(timeout < 0 ? 5000 : timeout * 1000);
+                    if (waitForExit)
+                    {
+                        outputs = prockess.StandardOutput.ReadToEnd();
+                    }
                 }
             }
             catch (Exception e)
@@ -198,9 +200,8 @@ namespace TalviRia
                     foreach (var sheet in workbookPart.Workbook.Descendants<Sheet>())
                     {
                         var worksheetPart = workbookPart.GetPartById(sheet.Id) as WorksheetPart;
-                        // A non-worksheet part, such as a chartsheet, ends the loop, and later
-                        // sheets are skipped.
-                        if (worksheetPart == null) { break; }
+                        // A non-worksheet part, such as a chartsheet, has no cells and is skipped.
+                        if (worksheetPart == null) { continue; }
 
                         foreach (var r in worksheetPart.Worksheet.Descendants<Row>())
                         {
@@ -291,8 +292,10 @@ namespace TalviRia
             {
                 try
                 {
-                    var textExtractor = new TextExtractor(filePath, -1, Message);
-                    textExtractor.Execute(out FileText);
+                    using (var textExtractor = new TextExtractor(filePath, -1, Message))
+                    {
+                        textExtractor.Execute(out FileText);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -388,9 +391,11 @@ namespace TalviRia
             {
                 try
                 {
-                    var textExtractor = new TextExtractor(filePath, timeout);
-                    textExtractor.Execute(out FileText);
-                    bTimeout = textExtractor.IsTimeout;
+                    using (var textExtractor = new TextExtractor(filePath, timeout))
+                    {
+                        textExtractor.Execute(out FileText);
+                        bTimeout = textExtractor.IsTimeout;
+                    }
                 }
                 catch (Exception e)
                 {

@@ -3,14 +3,15 @@ using System.Linq;
 using System.Text;
 using EPocalipse.IFilter;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 
 namespace TalviRia
 {
     /// <summary>
     /// Wraps the IFilter for one file. The constructor throws ArgumentException when no filter
-    /// loads.
+    /// loads. The filter holds the file until Dispose releases it.
     /// </summary>
-    public class TextExtractor
+    public class TextExtractor : IDisposable
     {
         private IFilter filter;
         private long timeout;
@@ -94,11 +95,15 @@ namespace TalviRia
                                 fin = true;
                             }
 
-                            // Negative codes are failures and nothing is appended. Success codes,
-                            // including last text, add the fetched characters.
+                            // Negative codes are failures: nothing is appended and the chunk is
+                            // left. Success codes, including last text, add the fetched characters.
                             if ((int)result >= 0)
                             {
                                 sb.Append(buffer, 0, (int)fetched);
+                            }
+                            else
+                            {
+                                break;
                             }
 
                         } // End of While(Not fin)
@@ -156,6 +161,10 @@ namespace TalviRia
                             {
                                 sb.Append(buffer, 0, (int)fetched);
                             }
+                            else
+                            {
+                                break;
+                            }
 
                         } // End of While(Not fin)
                     }
@@ -187,6 +196,15 @@ namespace TalviRia
             }
 
             return ret;
+        }
+
+        public void Dispose()
+        {
+            if (filter != null && Marshal.IsComObject(filter))
+            {
+                Marshal.ReleaseComObject(filter);
+            }
+            filter = null;
         }
     }
 }

@@ -137,5 +137,29 @@ namespace Monitors.Tests
             Assert.Equal(1, files);
             Assert.Equal(found.Count, manager.GetPrivateInfo(scanSetting, () => false).Count());
         }
+
+        [Fact]
+        public void ScanReadsSheetsAfterAChartSheetAndExtensionsInAnyCase()
+        {
+            var folder = Path.Combine(Host.Root, "sheets");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "note.txt"), "佐藤");
+            using (var document = SpreadsheetDocument.Create(Path.Combine(folder, "book.xlsx"), SpreadsheetDocumentType.Workbook))
+            {
+                var workbook = document.AddWorkbookPart();
+                var chart = workbook.AddNewPart<ChartsheetPart>();
+                var drawing = chart.AddNewPart<DrawingsPart>();
+                drawing.WorksheetDrawing = new DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing();
+                chart.Chartsheet = new Chartsheet(new ChartSheetViews(new ChartSheetView { WorkbookViewId = 0U }), new Drawing { Id = chart.GetIdOfPart(drawing) });
+                var sheet = workbook.AddNewPart<WorksheetPart>();
+                sheet.Worksheet = new Worksheet(new SheetData(new Row(new Cell { DataType = CellValues.String, CellValue = new CellValue("鈴木") })));
+                workbook.Workbook = new Workbook(new Sheets(new Sheet { Id = workbook.GetIdOfPart(chart), SheetId = 1, Name = "chart" }, new Sheet { Id = workbook.GetIdOfPart(sheet), SheetId = 2, Name = "data" }));
+            }
+
+            var scanSetting = new GetInfoApi.ScanSetting { DoThresholdScan = true, ThresholdNum = 1, ScanExtensions = { "TXT", "Xlsx" }, ScanDirectories = new[] { folder } };
+            var found = ((PrivateInfoManager)Importer.GetMonitor<IPrivateInfo>()).GetPrivateInfo(scanSetting, () => false).ToList();
+            Assert.Contains(found, i => i.FileName == "note.txt" && i.Keyword == "佐藤");
+            Assert.Contains(found, i => i.FileName == "book.xlsx" && i.Keyword == "鈴木");
+        }
     }
 }
