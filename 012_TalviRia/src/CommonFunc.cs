@@ -20,7 +20,7 @@ namespace TalviRia
 	public static class CommonFunc
 	{
         //パスワードや口座番号などの情報を取得する
-        private static string PRIVATE_INFO_PATTERN = "(([0-9]{12})|" + string.Join("|", GlobalParams.FamilyNames) + "|" + string.Join("|", GlobalParams.Prefectures) + "|" + string.Join("|", GlobalParams.RegularEx) + ")";
+        private static string PRIVATE_INFO_PATTERN = "((?<![0-9])([0-9]{12})(?![0-9])|" + string.Join("|", GlobalParams.FamilyNames) + "|" + string.Join("|", GlobalParams.Prefectures) + "|" + string.Join("|", GlobalParams.RegularEx) + ")";
         #region メッセージ処理（Message）
         /// <summary>メインフォームのメッセージ表示に渡すメソッドを格納する</summary>
         public static Action<string> Message { get; set; }
@@ -652,13 +652,15 @@ namespace TalviRia
             bool match = false;
             try //サーバーエージェントがインストールされているかどうかを判定する
             {
-                ServiceController s = new ServiceController("AhkServerAgent", ".");
-                // The constructor does not check that the service exists; reading ServiceName
-                // makes the lookup, which throws when it is not installed and leaves the result
-                // false.
-                if (String.Compare("AhkServerAgent", s.ServiceName, true) == 0)
+                using (ServiceController s = new ServiceController("AhkServerAgent", "."))
                 {
-                    match = true;
+                    // The constructor does not check that the service exists; reading ServiceName
+                    // makes the lookup, which throws when it is not installed and leaves the result
+                    // false.
+                    if (String.Compare("AhkServerAgent", s.ServiceName, true) == 0)
+                    {
+                        match = true;
+                    }
                 }
             }
             catch (System.Exception)

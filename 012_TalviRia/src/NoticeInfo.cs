@@ -90,7 +90,12 @@ namespace TalviRia
                     }
 
                     executeQuery = String.Format("INSERT OR IGNORE INTO {0} SELECT * FROM prev{0}", tableName);
-                    ExecuteNonQuery(connectionString, executeQuery);
+                    // When the copy fails, e.g. because the column counts differ, prev is kept
+                    // with its rows.
+                    if (!ExecuteNonQuery(connectionString, executeQuery))
+                    {
+                        return;
+                    }
 
                     executeQuery = String.Format("DROP TABLE prev{0}", tableName);
                     ExecuteNonQuery(connectionString, executeQuery);

@@ -100,11 +100,11 @@ namespace TalviRia
 		}
 
 		/// <summary>
-		/// Returns the reference-based hash code, not one built from the compared fields.
+		/// Built from OperationDateTime, which Equals compares, so equal records hash alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return OperationDateTime.GetHashCode();
 		}
 	}
 }

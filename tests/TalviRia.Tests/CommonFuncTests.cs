@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using Xunit;
@@ -52,6 +53,23 @@ namespace TalviRia.Tests
                 connection.Open();
                 Assert.Equal("kept:0", command.ExecuteScalar());
             }
+
+            // A new column count cannot be copied by position: the old table stays with its rows.
+            DatabaseManager.CreateTable(cs, "Memo", "CREATE TABLE Memo(id INTEGER PRIMARY KEY, body TEXT, tag TEXT, managerSent INTEGER DEFAULT 0)");
+            using (var connection = new SQLiteConnection(cs))
+            using (var command = new SQLiteCommand("SELECT body FROM prevMemo", connection))
+            {
+                connection.Open();
+                Assert.Equal("kept", command.ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void EqualUsbRecordsAreOneInAHashSet()
+        {
+            var record = new UsbOperationInfo(new DateTime(2026, 12, 1, 9, 30, 0), "コピー", "E:", @"E:", "a.txt", "V", "P", "S1", "USB");
+            var records = new HashSet<UsbOperationInfo> { record };
+            Assert.False(records.Add(new UsbOperationInfo(record)));
         }
     }
 }
