@@ -1521,29 +1521,30 @@ namespace AutoDailyDevKit
                 {
                     int value_;
 
+                    // SetUsbFunc(1) writes the forbid values of ForbitUsbDevice: 1/1/1 and Start 4.
                     RegistryUtility.ReadFromReg<int>(GlobalParams.USB_SETTINGS_PATH_2, "WriteProtect", out value_);
-                    if (value_ != 0)
+                    if (value_ != 1)
                     {
                         Message?.Invoke($"changing func:{func} WriteProtect");
                         return true;
                     }
 
                     RegistryUtility.ReadFromReg<int>(GlobalParams.USB_SETTINGS_PATH_1, "Deny_Read", out value_);
-                    if (value_ != 0)
+                    if (value_ != 1)
                     {
                         Message?.Invoke($"changing func:{func} Deny_Read");
                         return true;
                     }
 
                     RegistryUtility.ReadFromReg<int>(GlobalParams.USB_SETTINGS_PATH_1, "Deny_Write", out value_);
-                    if (value_ != 0)
+                    if (value_ != 1)
                     {
                         Message?.Invoke($"changing func:{func} Deny_Write");
                         return true;
                     }
 
                     RegistryUtility.ReadFromReg<int>(GlobalParams.SD_SETTINGS_PATH, "Start", out value_);
-                    if (value_ != 3)
+                    if (value_ != 4)
                     {
                         Message?.Invoke($"changing func:{func} Start");
                         return true;
