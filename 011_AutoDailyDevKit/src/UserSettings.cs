@@ -304,8 +304,10 @@ namespace AutoDailyDevKit
             settings.WatermarkPrintInfoList = new ObservableCollection<WatermarkPrintInfo>() {
                 WatermarkPrintInfo.Default(1, policyInfo.s0113, 0)
             };
-            settings.KeywordExclusionList = new List<string>();
-            settings.PrinterExclusionList = new List<string>();
+            settings.KeywordExclusionList = (policyInfo.s0115 == null) ? new List<string>()
+                                                    : policyInfo.s0115.ToList<string>();
+            settings.PrinterExclusionList = (policyInfo.s0117 == null) ? new List<string>()
+                                                    : policyInfo.s0117.ToList<string>();
 
             settings.PrevDateTime = DateTime.Now;
             settings.PrevDayMailSendTime = DateTime.Now;

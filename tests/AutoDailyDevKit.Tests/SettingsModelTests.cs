@@ -13,7 +13,7 @@ namespace AutoDailyDevKit.Tests
                 c0208 = 2, c0209 = 1, c0210 = 2, c0125 = "pop.example.jp", c0126 = "110",
                 s0118 = 1, s0119 = 0, s0120 = 1, s0121 = 2, s0122 = 18, s0123 = 30,
                 s0125 = "営業部", s0110 = 1, s0113 = "社外秘", s0104 = 1, s0106 = "100", s0178 = 1,
-                c0123 = 9, c0134 = new[] { "Mono-1" }, s0115 = new[] { "給与" }, s0130 = 1,
+                c0123 = 9, c0134 = new[] { "Mono-1" }, s0115 = new[] { "給与" }, s0117 = new[] { "Printer-A" }, s0130 = 1,
             };
             policy.s03.day_to = new[] { "boss@example.jp" };
             policy.s03.week_to = new[] { "team@example.jp" };
@@ -40,7 +40,8 @@ namespace AutoDailyDevKit.Tests
             Assert.True(settings.HideTaskTrayIcon);
             Assert.True(settings.AllClipboardOff);
             Assert.Equal(2, settings.UpdateType);   // out of 1..3 falls back to 2
-            Assert.Empty(settings.KeywordExclusionList);
+            Assert.Equal(new[] { "給与" }, settings.KeywordExclusionList);
+            Assert.Equal(new[] { "Printer-A" }, settings.PrinterExclusionList);
         }
 
         [Fact]
