@@ -15,6 +15,12 @@ namespace AutoDailyDevKit
 
         private Timer checkTimer = null;
 
+        /// <summary>
+        /// Guards hMailslot and buffer: overlapping timer callbacks and Uninit take it, so no two
+        /// reads share the buffer and nothing is freed while a read uses it.
+        /// </summary>
+        private readonly object lockObj = new object();
+
         public static MailslotReceiver Create(string mailslotName, Action<string> message = null)
         {
             return new MailslotReceiver(mailslotName, message);
@@ -94,21 +100,27 @@ namespace AutoDailyDevKit
                 // 受信データ確認
                 while (true)
                 {
-                    if (!Win32NativeApi.GetMailslotInfo(hMailslot, ref maxMessageSize, ref nextSize, ref numberOfMessages, ref readTimeout))
+                    bool readResult;
+                    T data;
+                    // After Uninit hMailslot is zero, so GetMailslotInfo fails and the loop ends.
+                    lock (lockObj)
                     {
-                        break;
-                    }
-                    if (nextSize == uint.MaxValue)
-                    {
-                        // nextSizeが-1の場合はメールスロットにデータはない
-                        break;
-                    }
+                        if (!Win32NativeApi.GetMailslotInfo(hMailslot, ref maxMessageSize, ref nextSize, ref numberOfMessages, ref readTimeout))
+                        {
+                            break;
+                        }
+                        if (nextSize == uint.MaxValue)
+                        {
+                            // nextSizeが-1の場合はメールスロットにデータはない
+                            break;
+                        }
 
-                    // 受信データ取得
-                    var readMessageByte = 0u;
-                    var readResult = Win32NativeApi.ReadFile(hMailslot, buffer, (uint)Marshal.SizeOf(typeof(T)), ref readMessageByte, IntPtr.Zero);
-                    var lastError = Marshal.GetLastWin32Error();
-                    var data = (T)Marshal.PtrToStructure(buffer, typeof(T));
+                        // 受信データ取得
+                        var readMessageByte = 0u;
+                        readResult = Win32NativeApi.ReadFile(hMailslot, buffer, (uint)Marshal.SizeOf(typeof(T)), ref readMessageByte, IntPtr.Zero);
+                        var lastError = Marshal.GetLastWin32Error();
+                        data = (T)Marshal.PtrToStructure(buffer, typeof(T));
+                    }
 
                     // エラー時はループを抜ける
                     if (readResult == false)
@@ -130,16 +142,20 @@ namespace AutoDailyDevKit
                 checkTimer.Dispose();
             }
 
-            if (hMailslot != IntPtr.Zero)
+            // Timer.Dispose does not wait for a running callback; the lock does.
+            lock (lockObj)
             {
-                Win32NativeApi.CloseHandle(hMailslot);
-                hMailslot = IntPtr.Zero;
-            }
+                if (hMailslot != IntPtr.Zero)
+                {
+                    Win32NativeApi.CloseHandle(hMailslot);
+                    hMailslot = IntPtr.Zero;
+                }
 
-            if (buffer != IntPtr.Zero)
-            {
-                Marshal.FreeHGlobal(buffer);
-                buffer = IntPtr.Zero;
+                if (buffer != IntPtr.Zero)
+                {
+                    Marshal.FreeHGlobal(buffer);
+                    buffer = IntPtr.Zero;
+                }
             }
         }
     }
