@@ -676,20 +676,24 @@ namespace AutoDailyDevKit
         {
             try
             {
-                Process p = new Process
+                // The output is not redirected, as nothing reads it and a full pipe would block
+                // the command.
+                using (Process p = new Process
                 {
                     StartInfo =
                     {
                         FileName = Environment.GetEnvironmentVariable("ComSpec"),
                         UseShellExecute = false,
-                        RedirectStandardOutput = true,
+                        RedirectStandardOutput = false,
                         RedirectStandardInput = false,
                         CreateNoWindow = true,
                         Arguments = arguments
                     }
-                };
-                p.Start();
-                p.WaitForExit(1000);
+                })
+                {
+                    p.Start();
+                    p.WaitForExit(1000);
+                }
             }
             catch (Exception ex)
             {
@@ -1273,11 +1277,17 @@ namespace AutoDailyDevKit
             switch (func)
             {
                 case 0:
-                    ForbitWpdDevice(false, gpo.GetRootRegistryKey(GroupPolicySection.Machine));
+                    using (RegistryKey rootReg = gpo.GetRootRegistryKey(GroupPolicySection.Machine))
+                    {
+                        ForbitWpdDevice(false, rootReg);
+                    }
                     ForbitWpdDevice(false, Registry.LocalMachine);
                     break;
                 case 1:
-                    ForbitWpdDevice(true, gpo.GetRootRegistryKey(GroupPolicySection.Machine));
+                    using (RegistryKey rootReg = gpo.GetRootRegistryKey(GroupPolicySection.Machine))
+                    {
+                        ForbitWpdDevice(true, rootReg);
+                    }
                     ForbitWpdDevice(true, Registry.LocalMachine);
                     break;
                 // Read-only mode removes Deny_Read and sets Deny_Write, under both paths and in
