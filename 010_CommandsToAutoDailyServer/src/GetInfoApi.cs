@@ -343,9 +343,10 @@ namespace TalviRia
         {
             versionMatched = "";
             // Doubles backslashes and escapes dots so that path separators and version dots match
-            // literally. Regex tokens already in the pattern, such as \d, become \\d after this,
-            // so they match a literal backslash followed by the letter d.
-            string regpath = pattern.Replace("\\", "\\\\").Replace(".", "\\.");
+            // literally. A doubled backslash in the key is a separator followed by a regex token,
+            // such as "Versions\\d" for a digit subkey, so after the doubling it keeps one
+            // backslash to start the token.
+            string regpath = pattern.Replace("\\", "\\\\").Replace(@"\\\\", @"\\\\\").Replace(".", "\\.");
             string basepath = "";
             // The base path is cut at the last backslash of the raw pattern, so any regex tail
             // stays out of the key that gets opened. With no backslash, basepath stays empty and
@@ -430,9 +431,10 @@ namespace TalviRia
             Match match;
 
             //ファイルの場合:　<[ファイル/レジストリ/ディレクトリ検査] ～ id="oval:fit.mps.co.jp:tst:20150000311" check="at least one">"				
-            match = Regex.Match(xml, string.Format("<tests>.*?<(file|registry)_test.*?id=\"{0}\".*?check=\"([^\"]+)\">(.*?)</(?:file|registry)_test>.*?</tests>", testId), RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            match = Regex.Match(xml, string.Format("<tests>.*?<(file|registry)_test[^>]*?id=\"{0}\".*?check=\"([^\"]+)\">(.*?)</(?:file|registry)_test>.*?</tests>", testId), RegexOptions.Singleline | RegexOptions.IgnoreCase);
             // Group 1 is "file" or "registry" and prefixes each ref kind, which produces values
-            // such as "file_object" or "registry_state" for the switch below.
+            // such as "file_object" or "registry_state" for the switch below. It is taken from the
+            // element whose own start tag holds the id, not from an earlier test.
             string fileOrRegistry = match.Groups[1].Value; // file
             string check = match.Groups[2].Value; // at least one
 
