@@ -75,13 +75,14 @@ namespace Gardalix.AdminSettings
 					}
 				};
 				p.Start();
-				// Waiting before reading works only while the output fits the pipe buffer, since
-				// the child blocks on a full pipe.
+				// The output is read before waiting, so a listing larger than the pipe buffer
+				// cannot block the child.
+				var output = p.StandardOutput.ReadToEnd();
 				p.WaitForExit();
 				// Output is split on CRLF with empty lines dropped; the last remaining line is the
 				// trailing status line and is removed next, so at least one line must exist or
 				// RemoveAt throws, which the catch turns into an empty list.
-				var lines = p.StandardOutput.ReadToEnd().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+				var lines = output.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
 				lines.RemoveAt(lines.Count - 1);
 				// Header lines are discarded up to and including the first line starting with the
 				// dashed separator; if none exists, every line is consumed and the result is

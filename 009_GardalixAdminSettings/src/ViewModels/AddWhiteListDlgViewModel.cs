@@ -105,8 +105,8 @@ namespace Gardalix.AdminSettings.ViewModels
                 return;
             }
 
-            // This list is never filled here, so the loop below adds no granted users.
-            var alertMsgList = new List<CheckedListItem>();
+            // The accounts left checked in the user list are granted on the entry.
+            var alertMsgList = UserList.Where(user => user.IsChecked).ToList();
 
             var userName = Util.GetUserName();
 
@@ -128,6 +128,8 @@ namespace Gardalix.AdminSettings.ViewModels
             item.Serial = SerialCode;
             item.Comment = Comment;
 
+            // An edited entry takes the checked accounts in place of its earlier ones.
+            item.GrantedUsers.Clear();
             foreach(var user in alertMsgList) {
                 item.GrantedUsers.Add(user.Item);
             }

@@ -45,8 +45,8 @@ namespace Gardalix.AdminSettings.ViewModels {
         public void OK() {
             // Only USB storage IDs are accepted: "USBSTOR\" followed by Disk or SFLOPPY, then at
             // least one character that is not '&', for example "USBSTOR\DiskVendor&Prod". Case is
-            // ignored, and a null HardwareId makes Regex.IsMatch throw.
-            if (!Regex.IsMatch(HardwareId, @"^USBSTOR\\(Disk|SFLOPPY)[^&]+", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
+            // ignored, and an ID never typed (null) is checked as empty.
+            if (!Regex.IsMatch(HardwareId ?? string.Empty, @"^USBSTOR\\(Disk|SFLOPPY)[^&]+", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
                 MessageBox.Show(Resources.UiMsgHardwareSetting, AutoDailyDevKit.GlobalParams.ProductName);
                 return;
             }

@@ -275,7 +275,7 @@ namespace Gardalix.AdminSettings.ViewModels
         }
         #endregion
 
-        public ObservableCollection<string> MonochromePrinterNameList { get; set; }
+        public ObservableCollection<string> MonochromePrinterNameList { get; set; } = new ObservableCollection<string>();
 
         private ViewModelCommand _SetPasswordCommand;
 
