@@ -12,12 +12,22 @@ namespace Gardalix.AdminSettings
 		public static extern bool GetUserName
 			( string name, ref Int32 length);
 		[System.Runtime.InteropServices.DllImport("x86\\usblib.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true, EntryPoint = "UsbLibGetSerialNumber")]
-		public static extern string UsbLibGetSerialNumber(int nDrive);
-		[System.Runtime.InteropServices.DllImport("usblib.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true, EntryPoint = "UsbLibFreeMemory")]
+		public static extern IntPtr UsbLibGetSerialNumber(int nDrive);
+		[System.Runtime.InteropServices.DllImport("x86\\usblib.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true, EntryPoint = "UsbLibFreeMemory")]
 		public static extern void UsbLibFreeMemory(IntPtr pMemory);
+		/// <summary>
+		/// The returned buffer belongs to usblib.dll, so it is copied into a string and then freed
+		/// with UsbLibFreeMemory of the same library.
+		/// </summary>
 		public static string GetUsbSerialNumber(int nDrive)
 		{
-			return UsbLibGetSerialNumber(nDrive);
+			IntPtr pSerialNumber = UsbLibGetSerialNumber(nDrive);
+			string serialNumber = System.Runtime.InteropServices.Marshal.PtrToStringAuto(pSerialNumber);
+			if (pSerialNumber != IntPtr.Zero)
+			{
+				UsbLibFreeMemory(pSerialNumber);
+			}
+			return serialNumber;
 		}
 
 		/// <summary>
@@ -79,6 +89,7 @@ namespace Gardalix.AdminSettings
 				// cannot block the child.
 				var output = p.StandardOutput.ReadToEnd();
 				p.WaitForExit();
+				p.Dispose();
 				// Output is split on CRLF with empty lines dropped; the last remaining line is the
 				// trailing status line and is removed next, so at least one line must exist or
 				// RemoveAt throws, which the catch turns into an empty list.
