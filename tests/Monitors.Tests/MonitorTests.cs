@@ -126,9 +126,14 @@ namespace Monitors.Tests
             using (var document = SpreadsheetDocument.Create(Path.Combine(folder, "list.xlsx"), SpreadsheetDocumentType.Workbook))
             {
                 var workbook = document.AddWorkbookPart();
+                // A chart sheet before the data sheet: the sheets after it are read as well.
+                var chart = workbook.AddNewPart<ChartsheetPart>();
+                var drawing = chart.AddNewPart<DrawingsPart>();
+                drawing.WorksheetDrawing = new DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing();
+                chart.Chartsheet = new Chartsheet(new ChartSheetViews(new ChartSheetView { WorkbookViewId = 0U }), new Drawing { Id = chart.GetIdOfPart(drawing) });
                 var sheet = workbook.AddNewPart<WorksheetPart>();
                 sheet.Worksheet = new Worksheet(new SheetData(new Row(new[] { "987654321093", "鈴木", "大阪府" }.Select(text => new Cell { DataType = CellValues.String, CellValue = new CellValue(text) }))));
-                workbook.Workbook = new Workbook(new Sheets(new Sheet { Id = workbook.GetIdOfPart(sheet), SheetId = 1, Name = "s" }));
+                workbook.Workbook = new Workbook(new Sheets(new Sheet { Id = workbook.GetIdOfPart(chart), SheetId = 1, Name = "chart" }, new Sheet { Id = workbook.GetIdOfPart(sheet), SheetId = 2, Name = "s" }));
             }
             var pdf = new PdfDocumentBuilder();
             pdf.AddPage(PageSize.A4).AddText("111222333446", 12, new PdfPoint(50, 700), pdf.AddStandard14Font(Standard14Font.Helvetica));
@@ -149,36 +154,12 @@ namespace Monitors.Tests
             Assert.Contains(found, i => i.FileName == "scan.pdf" && i.Keyword == "******333446");
             Assert.Contains(found, i => i.DetectType == 2 && i.Keyword == "meibo");
 
-            var scanSetting = new GetInfoApi.ScanSetting { DoThresholdScan = true, ThresholdNum = 1, DoFileNameScan = true, FileNames = new[] { "meibo" }, ScanExtensions = { "txt", "xlsx", "pdf" }, ScanDirectories = new[] { folder } };
+            var scanSetting = new GetInfoApi.ScanSetting { DoThresholdScan = true, ThresholdNum = 1, DoFileNameScan = true, FileNames = new[] { "meibo" }, ScanExtensions = { "TXT", "Xlsx", "pdf" }, ScanDirectories = new[] { folder } };
             var manager = (PrivateInfoManager)Importer.GetMonitor<IPrivateInfo>();
             int files = 0;
             manager.GetPrivateInfo(scanSetting, () => ++files < 0).First();
             Assert.Equal(1, files);
             Assert.Equal(found.Count, manager.GetPrivateInfo(scanSetting, () => false).Count());
-        }
-
-        [Fact]
-        public void ScanReadsSheetsAfterAChartSheetAndExtensionsInAnyCase()
-        {
-            var folder = Path.Combine(Host.Root, "sheets");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "note.txt"), "佐藤");
-            using (var document = SpreadsheetDocument.Create(Path.Combine(folder, "book.xlsx"), SpreadsheetDocumentType.Workbook))
-            {
-                var workbook = document.AddWorkbookPart();
-                var chart = workbook.AddNewPart<ChartsheetPart>();
-                var drawing = chart.AddNewPart<DrawingsPart>();
-                drawing.WorksheetDrawing = new DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing();
-                chart.Chartsheet = new Chartsheet(new ChartSheetViews(new ChartSheetView { WorkbookViewId = 0U }), new Drawing { Id = chart.GetIdOfPart(drawing) });
-                var sheet = workbook.AddNewPart<WorksheetPart>();
-                sheet.Worksheet = new Worksheet(new SheetData(new Row(new Cell { DataType = CellValues.String, CellValue = new CellValue("鈴木") })));
-                workbook.Workbook = new Workbook(new Sheets(new Sheet { Id = workbook.GetIdOfPart(chart), SheetId = 1, Name = "chart" }, new Sheet { Id = workbook.GetIdOfPart(sheet), SheetId = 2, Name = "data" }));
-            }
-
-            var scanSetting = new GetInfoApi.ScanSetting { DoThresholdScan = true, ThresholdNum = 1, ScanExtensions = { "TXT", "Xlsx" }, ScanDirectories = new[] { folder } };
-            var found = ((PrivateInfoManager)Importer.GetMonitor<IPrivateInfo>()).GetPrivateInfo(scanSetting, () => false).ToList();
-            Assert.Contains(found, i => i.FileName == "note.txt" && i.Keyword == "佐藤");
-            Assert.Contains(found, i => i.FileName == "book.xlsx" && i.Keyword == "鈴木");
         }
     }
 }
