@@ -221,8 +221,8 @@ namespace TalviRia.Monitor
                 yield break;
             }
 
-            // Extensions are lowered here for the filter and in DoThresholdScan, so an upper-case
-            // entry matches as well.
+            // Extensions are lowered here for the filter, and DoThresholdScan ignores their case, so
+            // an upper-case entry matches as well.
             var scanExtensions = scanSetting.ScanExtensions.Select(i => i.ToLower()).ToList();
 
             IEnumerable<string> filePaths = new List<string>();
@@ -281,7 +281,7 @@ namespace TalviRia.Monitor
         {
             // 拡張子スキャン対象か確認
             string ext = Path.GetExtension(filePath).TrimStart(new[] { '.' }).ToLower();
-            if (scanSetting.ScanExtensions.Select(i => i.ToLower()).Contains(ext) == false)
+            if (scanSetting.ScanExtensions.Contains(ext, StringComparer.OrdinalIgnoreCase) == false)
             {
                 return new List<PrivateInfo>();
             }
